@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace AlraLio.Library
+{
+    public static class ZentatorLog
+    {
+        public static void AddLogBase(string txt, TextBox textBox)
+        {
+            textBox.Text += $"{DateTime.Now.ToString()}--> {txt}\r\n";
+            textBox.SelectionStart = textBox.Text.Length;
+            textBox.ScrollToCaret();
+
+            LogSave($"{DateTime.Now.ToString()}--> {txt}", textBox.Name);
+        }
+        private static void LogSave(string val, string txtBoxName)
+        {
+            try
+            {
+                if (string.IsNullOrEmpty(val))
+                    return;
+
+                DateTime serverTime = DateTime.Now;
+                string folderPath = Path.Combine("Log", serverTime.Year.ToString(), serverTime.Month.ToString("D2"), serverTime.Day.ToString());
+
+                if (!Directory.Exists(folderPath))
+                {
+                    Directory.CreateDirectory(folderPath);
+                }
+                // 현재 서버 시간 기준으로 파일 이름 생성 (년월일시_로그)
+                string fileName = $"{serverTime:yyyyMMdd_HH00}_{txtBoxName}.txt";
+                string logFilePath = Path.Combine(folderPath, fileName);
+
+                if (!File.Exists(logFilePath))
+                {
+                    File.Create(logFilePath).Close();
+                }
+
+                FileStream stream = new FileStream(logFilePath, FileMode.Append, FileAccess.Write);
+                StreamWriter writeStream = new StreamWriter(stream);
+                writeStream.WriteLine(val);
+                writeStream.Flush();
+                writeStream.Close();
+                stream.Close();
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}
