@@ -943,9 +943,7 @@ namespace AlraLio
                     textBox = this.txtLogs;
                 }
 
-                textBox.Text += DateTime.Now.ToString() + "--> " + txt + "\r\n";
-                textBox.SelectionStart = textBox.Text.Length;
-                textBox.ScrollToCaret();
+                Library.ZentatorLog.AddLogBase(txt, textBox);
 
             }
             catch (Exception ex)

@@ -15,7 +15,6 @@ using System.Drawing.Printing;
 using System.Net.Http;
 using System.Net.WebSockets;
 using System.Security.Cryptography;
-using AlraLio.Properties;
 using AlraLio.Models;
 
 using System.Xml.Serialization;

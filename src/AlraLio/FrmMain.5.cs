@@ -41,9 +41,9 @@ namespace AlraLio
             this.panel2 = new System.Windows.Forms.Panel();
             this.tCInterFace = new System.Windows.Forms.TabControl();
             this.tPBilgiAkisi = new System.Windows.Forms.TabPage();
-            this.txtBilgiAkisi = new System.Windows.Forms.TextBox();
+            this.txtBilgiAkisi = new AlraLio.Library.ThreadSafeTextBox();
             this.tpCICO = new System.Windows.Forms.TabPage();
-            this.txtCInOutIslemleri = new System.Windows.Forms.TextBox();
+            this.txtCInOutIslemleri = new AlraLio.Library.ThreadSafeTextBox();
             this.tPFolyo = new System.Windows.Forms.TabPage();
             this.txtFolyo = new System.Windows.Forms.TextBox();
             this.tPMinipar = new System.Windows.Forms.TabPage();
@@ -54,7 +54,7 @@ namespace AlraLio
             this.cbAck = new System.Windows.Forms.CheckBox();
             this.checkBox3 = new System.Windows.Forms.CheckBox();
             this.CBGnd = new System.Windows.Forms.CheckBox();
-            this.label2 = new System.Windows.Forms.Label();
+            this.label2 = new AlraLio.Library.ThreadSafeLabel();
             this.CBCS = new System.Windows.Forms.CheckBox();
             this.checkBox2 = new System.Windows.Forms.CheckBox();
             this.cbxCrc = new System.Windows.Forms.CheckBox();
@@ -66,7 +66,7 @@ namespace AlraLio
             this.radioButton2 = new System.Windows.Forms.RadioButton();
             this.radioButton1 = new System.Windows.Forms.RadioButton();
             this.tabPage1 = new System.Windows.Forms.TabPage();
-            this.txtLogs = new System.Windows.Forms.TextBox();
+            this.txtLogs = new AlraLio.Library.ThreadSafeTextBox();
             this.tmGonder = new System.Windows.Forms.Timer(this.components);
             this.TMACK = new System.Windows.Forms.Timer(this.components);
             this.SP = new System.IO.Ports.SerialPort(this.components);

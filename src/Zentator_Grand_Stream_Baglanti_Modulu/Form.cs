@@ -13,6 +13,7 @@ using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Http;
 using AlraLio.Library;
+using AlraLio.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -150,9 +151,9 @@ namespace AlraLio
                 }
 
                 // program başlangıç dizininde parameters.json verisi varmı?        
-                if (File.Exists(Application.StartupPath + FileName))
+                if (File.Exists(AppFilePath(FileName)))
                 {
-                    using (StreamReader sr = new StreamReader(Application.StartupPath + FileName))
+                    using (StreamReader sr = new StreamReader(AppFilePath(FileName)))
                     {
                         var json = sr.ReadToEnd();
                         var jsonObj = (JObject)JsonConvert.DeserializeObject(json);
@@ -174,12 +175,18 @@ namespace AlraLio
             return null;
         }
 
+        // Windows'taki "\Parameters.json" biçimindeki adı her işletim sisteminde exe'nin yanındaki dosyaya çevirir
+        public static string AppFilePath(string FileName)
+        {
+            return Path.Combine(Application.StartupPath, FileName.TrimStart('\\', '/'));
+        }
+
         public string ReadExeIni(string HOTELID, string PROGNAME, string SECTIONSTR, string KEYSTR = null, string DEFAULTVALUE = null)
         {
             try
             {
                 // program başlangıç dizininde parameters.json verisi varmı?
-                if (File.Exists(Application.StartupPath + @"\Parameters.json"))
+                if (File.Exists(AppFilePath(@"\Parameters.json")))
                 {
                     var result = JsonReadFile(@"\Parameters.json", KEYSTR);
                     if (string.IsNullOrEmpty(result))

@@ -9,6 +9,11 @@ namespace AlraLio.Library
     {
         public static void AddLogBase(string txt, TextBox textBox)
         {
+            if (textBox.InvokeRequired)
+            {
+                textBox.Invoke(new Action(() => AddLogBase(txt, textBox)));
+                return;
+            }
             textBox.Text += $"{DateTime.Now.ToString()}--> {txt}\r\n";
             textBox.SelectionStart = textBox.Text.Length;
             textBox.ScrollToCaret();

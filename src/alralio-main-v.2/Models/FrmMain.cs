@@ -27,7 +27,7 @@ namespace AlraLio
             {
                 if (GrandStreamAktif == "1")
                 {
-                    Task _taskSendMqtt = new Task(() => { SendCommand(); });
+                    Task _taskSendMqtt = new Task(() => { SendCommand(client); });
                     _taskSendMqtt.Start();
                 }
                 KarelFiasAktif = ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Karel Fias Aktif", "0");
@@ -365,6 +365,7 @@ namespace AlraLio
                         Smg.ClientServerIp2 = SamsungServerIp;
                         Smg.ClientServerPort2 = "10306";
                         Smg.loginToken = loginToken;
+                        Smg.Post = body => post(body);
                         //SANTRAL
                         Smg.SantralUserName = ReadExeIni(HotelId, "EASYMPS", "SANTRAL", "Samsung Server UserName", "ELKT");
                         Smg.SantralPassword = ReadExeIni(HotelId, "EASYMPS", "SANTRAL", "Samsung Server Password", "ELKT");
@@ -372,6 +373,8 @@ namespace AlraLio
                         Smg.TcpClientConnet();
                         Task task = new Task(() => Smg.ClientOnRead());
                         task.Start();
+                        Task tt = new Task(() => { SendCommand(client, SP); });
+                        tt.Start();
                         StartTimer(TMACK, 15000);
                     }
                     catch (Exception ex)

@@ -1,0 +1,7 @@
+namespace AlraLio.Models
+{
+    public interface IAlraLio
+    {
+        void InterfaceRefresh();
+    }
+}
