@@ -524,9 +524,9 @@ namespace AlraLio
 
                             if (stream.DataAvailable)
                             {
-                                stream.Read(readBuffer, 0, client.ReceiveBufferSize);
+                                int readCount = stream.Read(readBuffer, 0, client.ReceiveBufferSize);
 
-                                string santralResult = Encoding.ASCII.GetString(readBuffer);
+                                string santralResult = Encoding.ASCII.GetString(readBuffer, 0, readCount);
 
                                 AddLog("Santral Response: " + santralResult);
 

@@ -824,7 +824,7 @@ namespace AlraLio
                     return;
                 }
 
-                if (KarelSantralAktif.Trim() == "1" ||SerialPortAktif=="1" || threeCxAktif=="1") {
+                if (KarelSantralAktif.Trim() == "1" ||SerialPortAktif=="1") {
                     val = val.Replace(Convert.ToString((char)5), "");
                     val = val.Replace(Convert.ToString((char)6), "");
                     val = val.Replace(Convert.ToString((char)3), "");

@@ -219,6 +219,7 @@ namespace AlraLio
         public void MinibarPost(string val)
         {
             #region
+            val = val.Trim('\u0002', '\u0003', '\r', '\n');
             if (val[0].ToString() == "B" && KarelSantralAktif == "1")
             {
                 string[] items = val.Split('\n');

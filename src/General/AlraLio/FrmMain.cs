@@ -215,6 +215,7 @@ namespace AlraLio
 
                             CheckInKomutu = CheckInKomutu.Replace("[MADI1]", MisafirAdi);
                             CheckInKomutu = CheckInKomutu.Replace("[ODANO]", OdaNo);
+                            CheckInKomutu = CheckInKomutu.Replace("[GUESTNAME]", MisafirAdi).Replace("[ROOMNO]", OdaNo);
                             CheckInKomutu = "K" + OdaNo.Substring(0, 3) + " " + CheckInKomutu;
                             CheckInKomutu = CheckInKomutu + Environment.NewLine;
                             CheckInKomutu = Convert.ToChar(Msg_STX) + CheckInKomutu +
