@@ -301,6 +301,7 @@ namespace AlraLio
 		}
 		private void alanBasSonTanimlamalariToolStripMenuItem_Click(object sender, EventArgs e)
 		{
+			gorusmeAlanBasSonTanimlariToolStripMenuItem_Click(sender, e);
 		}
 		private void menuStrip1_ItemClicked(object sender, ToolStripItemClickedEventArgs e)
 		{
