@@ -18,6 +18,7 @@ namespace PmsApi
         private readonly HashSet<string> tokens = new HashSet<string>();
         private readonly object sync = new object();
         private HttpListener listener;
+        public TextWriter Log { get; set; } = Console.Out;
 
         public PmsServer(string seedFile)
         {
@@ -75,8 +76,8 @@ namespace PmsApi
             {
                 answer = new JObject { ["Success"] = false, ["Message"] = ex.Message }.ToString();
             }
-            Console.WriteLine("<< " + body.Replace("\r", "").Replace("\n", " "));
-            Console.WriteLine(">> " + answer.Replace("\r", "").Replace("\n", " "));
+            Log.WriteLine("<< " + body.Replace("\r", "").Replace("\n", " "));
+            Log.WriteLine(">> " + answer.Replace("\r", "").Replace("\n", " "));
             byte[] bytes = Encoding.UTF8.GetBytes(answer);
             context.Response.ContentType = answer.StartsWith("{") || answer.StartsWith("[") ? "application/json" : "text/plain";
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
