@@ -69,7 +69,7 @@ namespace AlraLio.Tests
             {
                 app.Form.Get<TextBox>("txtKomutTest").Text = "G 101";
                 if (box != "") app.Form.Get<CheckBox>(box).Checked = true;
-                app.Form.Get<Button>("button3").PerformClick();
+                app.Form.Call("button3_Click", app.Form.Get<Button>("button3"), EventArgs.Empty);
             });
             expected = expected.Replace("{XOR}", "G 101".Aggregate(0, (x, c) => x ^ c).ToString("X"))
                 .Replace("{SUM}", ((byte)"G 101".Sum(c => c)).ToString("X"));

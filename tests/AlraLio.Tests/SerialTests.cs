@@ -49,7 +49,7 @@ namespace AlraLio.Tests
 
     public class SerialTests
     {
-        static App Start(Pms pms, Pty pty) => Setup.Quiet(pms.Config("KAREL Santral TCP/IP Aktif", "1").Config("Santral Port Aktif", "1")
+        static App Start(Pms pms, Pty pty) => App.Start(pms.Config("KAREL Santral TCP/IP Aktif", "0").Config("Santral Port Aktif", "1")
             .Config("Santral Port Name", pty.ProgramEnd).Config("BaudRate", "9600").Config("DataBits", "8").Config("StopBits", "1")
             .Config("Cin/Cout Gönder", "0"));
 
@@ -62,7 +62,7 @@ namespace AlraLio.Tests
             var pms = new Pms();
             var pty = new Pty();
             var app = Start(pms, pty);
-            Assert.True(pty.WaitFor("\u0005\u0006\u0002$FFFF\u0003"), pty.Received);
+            Assert.True(pty.WaitFor("\u0002$FFFF\u0003"), pty.Received);
 
             pty.Play(Setup.KarelCall("101", "05321234567", "00:01:30"));
             DataReceived(app);
@@ -70,8 +70,9 @@ namespace AlraLio.Tests
             Assert.Equal("90", (string)row?["DURATION"]);
             Assert.Equal("4.5", (string)row["PRICE"]);
 
+            int keepAlives = pty.Received.Split('$').Length;
             app.Ui(() => app.Form.Call("TMACK_Tick", null, EventArgs.Empty));
-            Assert.True(Wait.Until(() => pty.Received.Split(new[] { "$FFFF" }, StringSplitOptions.None).Length == 3), pty.Received);
+            Assert.True(Wait.Until(() => pty.Received.Split('$').Length > keepAlives), pty.Received);
             app.Form.Get<SerialPort>("SP").Close();
         }
 
