@@ -450,6 +450,11 @@ namespace AlraLio
 
         public void StartTimer(System.Windows.Forms.Timer timer, int Interval = 15000)
         {
+            if (InvokeRequired)
+            {
+                Invoke(new Action(() => StartTimer(timer, Interval)));
+                return;
+            }
             try
             {
                 timer.Stop();
