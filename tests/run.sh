@@ -1,7 +1,9 @@
 #!/usr/bin/env bash
 # Builds AlraLio, the PMS stand-in and the tests, then runs the tests under Mono in Xvfb with Turkish culture
 # and the serial stand-in's modem-line library preloaded. Ends with "N passed, N failed"; exits 1 on a failure.
-# Extra arguments go to the xunit console runner (for example -class AlraLio.Tests.CallTests).
+# Each test method runs in a Mono process of its own: the program's read loops never end, and Mono's WinForms
+# slows down and at last crashes when the runs of many tests pile up in one process.
+# An argument picks the methods whose Class.Method name contains it (for example: bash tests/run.sh CallTests).
 set -u
 cd "$(dirname "$0")/.."
 dotnet build AlraLio.slnx -nologo -v q || exit 1
@@ -11,21 +13,31 @@ if [ -z "${DISPLAY:-}" ]; then
   export DISPLAY=:97
   sleep 1
 fi
+methods=$(awk '/public class /{c=$3} /\[(Fact|Theory)\]/{t=1} t && /public void/{match($0,/void [A-Za-z_0-9]+/); print c "." substr($0,RSTART+5,RLENGTH-5); t=0}' \
+  tests/AlraLio.Tests/*Tests.cs | grep -F -- "${1:-.}")
 cd tests/AlraLio.Tests/bin/Debug/net48
-rm -f results.xml
-LANG=tr_TR.UTF-8 LD_PRELOAD=/tmp/alralio-modemlines.so mono xunit.console.exe AlraLio.Tests.dll -noappdomain -xml results.xml "$@" &
-runner=$!
-# Mono does not leave on its own after the run (the program's worker threads stay parked): stop it once the results are written
-for _ in $(seq 2400); do
-  kill -0 $runner 2>/dev/null || break
-  grep -q "</assemblies>" results.xml 2>/dev/null && break
+rm -rf results && mkdir results
+passed=0; failed=0
+attr() { grep -o " $1=\"[0-9]*\"" "$2" | head -1 | tr -dc '0-9'; }
+for method in $methods; do
+  xml=results/$method.xml
+  LANG=tr_TR.UTF-8 LD_PRELOAD=/tmp/alralio-modemlines.so \
+    mono xunit.console.exe AlraLio.Tests.dll -noappdomain -nologo -method "AlraLio.Tests.$method" -xml "$xml" &
+  runner=$!
+  # Mono does not leave on its own after the run (the program's worker threads stay parked): stop it once the results are written
+  for _ in $(seq 600); do
+    kill -0 $runner 2>/dev/null || break
+    grep -q "</assemblies>" "$xml" 2>/dev/null && break
+    sleep 1
+  done
   sleep 1
+  kill -9 $runner 2>/dev/null; wait $runner 2>/dev/null; rc=$?
+  if grep -q "</assemblies>" "$xml" 2>/dev/null; then
+    passed=$((passed + $(attr passed "$xml"))); failed=$((failed + $(attr failed "$xml") + $(attr errors "$xml")))
+  else
+    echo "$method: no results (mono exit code $rc)"; failed=$((failed + 1))
+  fi
 done
-sleep 1
-kill -9 $runner 2>/dev/null
 [ -n "${xvfb:-}" ] && kill $xvfb
-attr() { grep -o " $1=\"[0-9]*\"" results.xml | head -1 | tr -dc '0-9'; }
-if [ ! -s results.xml ]; then echo "0 passed, 1 failed"; exit 1; fi
-passed=$(attr passed); failed=$(($(attr failed) + $(attr errors)))
 echo "$passed passed, $failed failed"
 [ "$failed" -eq 0 ] && [ "$passed" -gt 0 ]
