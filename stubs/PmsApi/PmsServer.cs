@@ -50,11 +50,6 @@ namespace PmsApi
             listener.BeginGetContext(OnRequest, null);
         }
 
-        public void Stop()
-        {
-            listener.Close();
-        }
-
         private void OnRequest(IAsyncResult ar)
         {
             HttpListenerContext context;
