@@ -615,6 +615,11 @@ namespace AlraLio
                     Application.Restart();
                 }
                 label2.Text = "Durum: ClienOnRead: False";
+                if (res)
+                {
+                    Task task = new Task(() => { ClientOnRead(this.client); });
+                    task.Start();
+                }
 
             }
             }
@@ -667,6 +672,7 @@ namespace AlraLio
                 client = new TcpClient();
 
                 client.Connect(SantralServerIpAdres, Convert.ToInt32(SantralServerPort));
+                this.client = client;
                 if (client.Connected)
                 {
 

@@ -173,6 +173,9 @@ namespace AlraLio.Tests
             last.GetStream().Write(bytes, 0, bytes.Length);
         }
 
+        // The PBX closes its side of the newest link, as it does when it restarts
+        public void Drop() { lock (connections) connections.Last().Close(); }
+
         public bool WaitFor(string text, int ms = 20000) => Wait.Until(() => Received.Contains(text), ms);
     }
 

@@ -58,9 +58,15 @@ namespace AlraLio.Tests
             app.Ui(() => app.Form.Call("TMACK_Tick", null, EventArgs.Empty));
             Assert.True(pbx.WaitFor("\u0002$FFFF\u0003", 5000));
 
-            app.Form.Get<TcpClient>("client").Close();
-            Assert.True(Wait.Until(() => pbx.Connections == 2));
+            pbx.Drop();
+            Assert.True(Wait.Until(() => { app.Ui(() => app.Form.Call("TMACK_Tick", null, EventArgs.Empty)); return pbx.Connections == 2; }));
             Assert.True(Wait.Until(() => Regex.Matches(pbx.Received, "\u0005").Count == 2 && Regex.Matches(pbx.Received, "\u0006").Count >= 2), pbx.Received);
+
+            int acks = Regex.Matches(pbx.Received, "\u0006").Count;
+            pbx.Play(Setup.KarelCall("101", "05321234567", "00:01:30"));
+            Assert.NotNull(Setup.Call(pms, "101"));
+            Assert.True(Wait.Until(() => Regex.Matches(pbx.Received, "\u0006").Count > acks), "no ACK on the new link");
+            app.Stop();
         }
 
         [Theory]
