@@ -7,7 +7,7 @@
 # most 30 s, since the Samsung call-record link and FIAS are never ACKed.
 # Usage: bash stubs/pbx.sh PORT FILE [DELAY]
 if [ "$1" = "--play" ]; then
-  sent=$(mktemp)
+  sent=$(mktemp); trap 'rm -f "$sent"' EXIT
   tee "$sent" | cat -v >&2 &
   acked() { echo $(($(tr -dc '\006' < "$sent" | wc -c) - $(tr -dc '\005' < "$sent" | wc -c))); }
   played=0
