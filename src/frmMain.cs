@@ -80,7 +80,7 @@ namespace AlraLio
         string TelesisMdbFile = "";
         string MdbConnectionText = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=C:\\XymphonyClients_2.16\\Xtools.mdb;Persist Security Info=True";
 
-        string sql = "SELECT  * FROM CDATA WHERE KNO IS NULL OR KNO = 0  AND YEAR(tdate) = " + DateTime.Now.Year.ToString() + "";
+        string sql = "SELECT  * FROM CDATA WHERE (KNO IS NULL OR KNO = 0)  AND YEAR(tdate) = " + DateTime.Now.Year.ToString() + "";
         string _ConText = "";
         public TcpClient client = null;
 
@@ -231,7 +231,7 @@ namespace AlraLio
                     Toplam ^= Convert.ToInt32(S[i]);
                 }
             }
-            return Convert.ToByte(int.Parse(Toplam.ToString(), System.Globalization.NumberStyles.HexNumber));
+            return Convert.ToByte(int.Parse(Toplam.ToString("X"), System.Globalization.NumberStyles.HexNumber));
         }
 
         public string ChrDonustur(string s)
@@ -323,20 +323,20 @@ namespace AlraLio
 
             if (Strings == null)
                 return;
-            Index = Delimeter.IndexOf(S, 1);
-            Strings.Add(S.Substring(0, Index - 1));
-            while (Index > 0)
+            Index = S.IndexOf(Delimeter);
+            Strings.Add(Index < 0 ? S : S.Substring(0, Index));
+            while (Index >= 0)
             {
-                Ind = Delimeter.IndexOf(S, Index + 1);
-                if (Ind == 0)
+                Ind = S.IndexOf(Delimeter, Index + Delimeter.Length);
+                if (Ind == -1)
                 {
-                    Strings.Add(S.Substring(Index + 1, S.Length - Index + 1));
+                    Strings.Add(S.Substring(Index + Delimeter.Length));
                 }
                 else
                 {
-                    Strings.Add(S.Substring(Index + 1, Ind - Index - 1));
-                    Index = Ind;
+                    Strings.Add(S.Substring(Index + Delimeter.Length, Ind - Index - Delimeter.Length));
                 }
+                Index = Ind;
             }
         }
 
@@ -385,7 +385,7 @@ namespace AlraLio
                         {
                             sendBytes = Encoding.ASCII.GetBytes(message);
                         }
-                        SP.Write(sendBytes, 0, sendBytes.Length);
+                        serialPort.Write(sendBytes, 0, sendBytes.Length);
                         txtBilgiAkisi.Text += DateTime.Now.ToString() + "--> Santral Request: " +
                                           Encoding.ASCII.GetString(sendBytes) + Environment.NewLine;
                         return;
@@ -547,7 +547,7 @@ namespace AlraLio
                                         AddLog("Santral Result: " + santralResult, txtBilgiAkisi);
                                         var pmsResponse = processCommand(santralResult);
 
-                                        AddLog("Pms Result --> " + SendCmd, txtBilgiAkisi);
+                                        AddLog("Pms Result --> " + pmsResponse, txtBilgiAkisi);
                                         SendText(client, pmsResponse);
 
                                     }
@@ -560,16 +560,18 @@ namespace AlraLio
                                     {
                                         MinibarPost(santralResult);
                                     }
-                                    catch
+                                    catch (Exception ex)
                                     {
+                                        AddLog(ex.Message);
                                     }
                                     //RoomStatusPost
                                     try
                                     {
                                         RoomStatusUpdate(santralResult);
                                     }
-                                    catch
+                                    catch (Exception ex)
                                     {
+                                        AddLog(ex.Message);
                                     }
 
                                     #endregion
@@ -579,8 +581,9 @@ namespace AlraLio
                                     {
                                         GorusmeIsle(santralResult);
                                     }
-                                    catch
+                                    catch (Exception ex)
                                     {
+                                        AddLog(ex.Message);
                                     }
                                     //Görüşme Kaydı sonrası
                                     if (AlcadIpTvAktif == "0" || string.IsNullOrEmpty(AlcadIpTvAktif))
@@ -858,10 +861,17 @@ namespace AlraLio
             {
                 try
                 {
-                    if (client != null || cinCoutClient!= null)
+                    if (client != null && cinCoutClient!= null)
                     if (!client.Connected || !cinCoutClient.Connected)
                     {
-                        client.GetStream().Close();
+                        try
+                        {
+                            client.GetStream().Close();
+                        }
+                        catch
+                        {
+
+                        }
                         client.Close();
                         client = new TcpClient();
                         client.Connect(SantralServerIpAdres, Convert.ToInt32(SantralServerPort));
@@ -909,7 +919,7 @@ namespace AlraLio
                     }
                     catch (Exception ex)
                     {
-
+                        AddLog(ex.Message);
                     }
                     AddLog("CheckIn olan odalar gönderiliyor...", txtBilgiAkisi);
                     CheckInGonderiliyor = true;
@@ -919,16 +929,16 @@ namespace AlraLio
                     }
                     catch (Exception ex)
                     {
-
+                        AddLog(ex.Message);
                     }
                     AddLog("WakeUp komutu gönderiliyor...", txtBilgiAkisi);
                     try
                     {
-                        SendWakeUp(cinCoutClient, SP);
+                        SendWakeUp(cinCoutClient, Sp);
                     }
                     catch (Exception ex)
                     {
-
+                        AddLog(ex.Message);
                     }
                     Thread.Sleep(300000);
                     CheckInGonderiliyor = false;
@@ -941,6 +951,7 @@ namespace AlraLio
                     AddLog(ex.Message);
                     if (!taskActive)
                         return;
+                    Thread.Sleep(15000);
                 }
                
             }
@@ -959,7 +970,8 @@ namespace AlraLio
             }
             catch (Exception ex)
             {
-                AddLog(ex.Message);
+                if (textBox != this.txtLogs)
+                    AddLog(ex.Message);
 
             }
         }
