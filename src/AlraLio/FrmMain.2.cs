@@ -606,7 +606,7 @@ namespace AlraLio
                     //Serial port santral ise
                     if (strValues != null) {
 
-                        if (strValues.Count() == 11 || strValues.Count() > 11) {
+                        if (strValues.Count() > 11) {
                             strDate = strValues[Msg_Lf].ToString();
                             strTime = strValues[11].ToString();
                             strTelefonNo = strValues[6].ToString();

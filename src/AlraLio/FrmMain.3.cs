@@ -72,7 +72,7 @@ namespace AlraLio
                     cmdWakeUp = cmdWakeUp.Replace("[WAKEUPTIME]", mesaj);
                     cmdWakeUp = '\u0002' + cmdWakeUp + CRCBUL(cmdWakeUp) + '\u0003';
                     txtBilgiAkisi.Text += DateTime.Now.ToString() + "--> WakeUp komutu: " + cmdWakeUp + Environment.NewLine;
-                    SendText(client, "H[GPIN] [ODANO]".Replace("[GPIN]", OdaNo).Replace("[ODANO]", OdaNo));
+                    SendText(client, "H[GPIN] [ODANO]".Replace("[GPIN]", resid).Replace("[ODANO]", resid));
                     Thread.Sleep(2000);
                     SendText(client, cmdWakeUp);
                     txtBilgiAkisi.Text += DateTime.Now.ToString() + "--> WakeUp komutu gönderildi. " + cmdWakeUp + Environment.NewLine;
@@ -155,9 +155,10 @@ namespace AlraLio
 
                         if (valPart == null || valPart == "")
                         {
-                            break;
+                            continue;
                         }
                         string partVal = valPart;
+                        odaDurumuId = "";
 
 
                         odaNo = partVal.Substring(Convert.ToInt32(JsonReadFile(centralFieldPath, "Room Status Oda No Başlangıç") ?? "2"), Convert.ToInt32(JsonReadFile(centralFieldPath, "Room Status Oda No Bitiş") ?? "4")).Replace(" ", "");                                   //oda numarasının alınması
@@ -177,6 +178,7 @@ namespace AlraLio
                         if (odaDurumu == reserved) { odaDurumuId = "5"; }
                         if (odaDurumu == closed) { odaDurumuId = "6"; }
                         if (odaDurumu == touched) { odaDurumuId = "7"; }
+                        if (odaDurumuId == "") continue;
                         string getDataRoomId = post("{\r\n" +
                             "             \"Action\":\"Select\",\r\n" +
                             "             \"Object\":\"HOTEL_ROOM\",\r\n" +
@@ -190,6 +192,7 @@ namespace AlraLio
 
 
                         JToken TotalCount = objGetDataRoomId["TotalCount"];
+                        if (Convert.ToInt32(TotalCount) == 0) continue;
                         ROOMIDICINSORGU = objGetDataRoomId["ResultSets"][0][0]["ID"].ToString();
                         string postDataRoomStatus = post("{\r\n" +
                             "                \"Action\":\"Update\",\r\n" +
@@ -402,11 +405,11 @@ namespace AlraLio
                                 }
 
                                 MisafirAdi = ConvertTRCharToENChar(MisafirAdi);
-                                for (int t = 0; t < arr.Count() - 1; t++)
+                                for (int t = 0; t < arr.Count(); t++)
                                 {
                                     if (MisafirAdi.Any(x => x.ToString() == arr[t].ToString()))
                                     {
-                                        MisafirAdi = MisafirAdi.Remove(t, 0);
+                                        MisafirAdi = MisafirAdi.Replace(arr[t].ToString(), "");
                                     }
                                 }
                                 MisafirAdi = MisafirAdi.Replace("\\", "");
@@ -534,15 +537,19 @@ namespace AlraLio
                                 {
                                     AddLog("Ip tv bağlantısı sağlanamadı...", txtLogs);
                                 }
-                                string cmd = "<message><command>checkout</command><room>" + OdaNo + "</room><pms_id>" + Kno + "</pms_id></message>";
-                                SendText(playRoomClient, cmd);
-                                playRoomClient.EndConnect(result);
+                                else
+                                {
+                                    string cmd = "<message><command>checkout</command><room>" + OdaNo + "</room><pms_id>" + Kno + "</pms_id></message>";
+                                    SendText(playRoomClient, cmd);
+                                }
                                 try
                                 {
+                                    if (success)
+                                        playRoomClient.EndConnect(result);
                                     playRoomClient.GetStream().Close();
-                                    playRoomClient.Close();
                                 }
                                 catch { }
+                                playRoomClient.Close();
                             }
                             Thread.Sleep(1000);
                         }

@@ -86,11 +86,11 @@ namespace AlraLio
 						{
 							this.CheckOutKomutu = "C [ODANO] 0 [MADI1]";
 							this.MisafirAdi = this.ConvertTRCharToENChar(this.MisafirAdi);
-							for (int j = 0; j < arr.Count<int>() - 1; j++)
+							for (int j = 0; j < arr.Count<int>(); j++)
 							{
 								if (this.MisafirAdi.Any((char x) => x.ToString() == arr[j].ToString()))
 								{
-									this.MisafirAdi = this.MisafirAdi.Remove(j, 0);
+									this.MisafirAdi = this.MisafirAdi.Replace(arr[j].ToString(), "");
 								}
 							}
 							if (this.MisafirAdi.Length < 20)
@@ -266,15 +266,15 @@ namespace AlraLio
 			{
 				try
 				{
-					if (this.txtLogs.Text.Length > 0 && File.Exists(this.logPath))
+					if (this.txtLogs.Text.Length > 0)
 					{
-						File.WriteAllText(this.logPath, this.txtLogs.Text, Encoding.Unicode);
+						File.AppendAllText(this.logPath, this.txtLogs.Text, Encoding.Unicode);
 					}
+					this.txtLogs.Clear();
 				}
 				catch (Exception ex)
 				{
 				}
-				this.txtLogs.Clear();
 			}
 		}
 		private void txtBilgiAkisi_TextChanged(object sender, EventArgs e)
@@ -334,10 +334,6 @@ namespace AlraLio
 				ServicePointManager.Expect100Continue = true;
 				ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 				ServicePointManager.DefaultConnectionLimit = 9999;
-				ServicePointManager.ServerCertificateValidationCallback = (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors) =>
-				{
-					return true;
-				};
 			}
 			HttpWebRequest request = WebRequest.Create(opUrl) as HttpWebRequest;
 			// Specify the credentials.
@@ -346,7 +342,7 @@ namespace AlraLio
 				{
 					new Uri(opUrl),
 					"Digest",
-					new NetworkCredential("cdrapi", "YOUR_PASSWORD")
+					new NetworkCredential("cdrapi", ReadExeIni(HotelId, "EASYPMS", "SANTRAL", "GrandStream Api Password", ""))
 				}
 			};
 			request.Credentials = myCredentialCache;
@@ -381,6 +377,7 @@ namespace AlraLio
 			}
 			catch (WebException e)
 			{
+				if (e.Response != null)
 				using (WebResponse response2 = e.Response)
 				{
 					using (Stream data = response2.GetResponseStream())
@@ -402,7 +399,7 @@ namespace AlraLio
 		public async Task exeCuteUrl(string url)
 		{
 			AddLog("exeCuteUrl", txtBilgiAkisi);
-			NetworkCredential credentials = new NetworkCredential("cdrapi", "YOUR_PASSWORD", url);
+			NetworkCredential credentials = new NetworkCredential("cdrapi", ReadExeIni(HotelId, "EASYPMS", "SANTRAL", "GrandStream Api Password", ""), url);
 			HttpClientHandler handler = new HttpClientHandler();
 			handler.Credentials = credentials;
 			handler.PreAuthenticate = true;
@@ -492,7 +489,7 @@ namespace AlraLio
                 string action = jobj["Action"].ToString();
                 string _object = jobj["Object"].ToString();
                 if (!string.IsNullOrEmpty(action) && !string.IsNullOrEmpty(_object))
-                    return ENDPOINTURL[ENDPOINTURL.Length].ToString() == "/" ? ENDPOINTURL.Substring(0, ENDPOINTURL.Length - 1) : "/" + action + "/" + _object;
+                    return (ENDPOINTURL[ENDPOINTURL.Length - 1].ToString() == "/" ? ENDPOINTURL.Substring(0, ENDPOINTURL.Length - 1) : ENDPOINTURL) + "/" + action + "/" + _object;
                 else return null;
             } catch (Exception ex)
             {
@@ -543,6 +540,7 @@ namespace AlraLio
 			}
 			catch (WebException e)
 			{
+				if (e.Response != null)
 				using (WebResponse response2 = e.Response)
 				{
 					using (Stream data2 = response2.GetResponseStream())
@@ -564,10 +562,6 @@ namespace AlraLio
 				ServicePointManager.Expect100Continue = true;
 				ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 				ServicePointManager.DefaultConnectionLimit = 9999;
-				ServicePointManager.ServerCertificateValidationCallback = (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors) =>
-				{
-					return true;
-				};
 			}
 			HttpWebRequest request = WebRequest.Create(ReqUrl) as HttpWebRequest;
 			request.Host = ReqUrl.Replace("https://", "").Replace("http://", "").Split(new char[]
@@ -580,10 +574,13 @@ namespace AlraLio
 			request.Method = "GET";
 			request.Timeout = int.MaxValue;
 			request.ReadWriteTimeout = int.MaxValue;
-			byte[] data = Encoding.UTF8.GetBytes(requestBody);
-			Stream postStream = request.GetRequestStream();
-			postStream.Write(data, 0, data.Length);
-			postStream.Close();
+			if (request.Method != "GET")
+			{
+				byte[] data = Encoding.UTF8.GetBytes(requestBody);
+				Stream postStream = request.GetRequestStream();
+				postStream.Write(data, 0, data.Length);
+				postStream.Close();
+			}
 			Encoding enc = Encoding.GetEncoding("utf-8");
 			try
 			{
@@ -597,6 +594,7 @@ namespace AlraLio
 			}
 			catch (WebException e)
 			{
+				if (e.Response != null)
 				using (WebResponse response2 = e.Response)
 				{
 					using (Stream data2 = response2.GetResponseStream())
@@ -618,7 +616,7 @@ namespace AlraLio
 				{
 					this.ENDPOINTURL = EndPointUrl;
 				}
-				string respo = this.post("{ \"Action\":\"Login\", \"Tenant\":\"" + _hotelid + "\", \"Usercode\":\"" + user + "\", \"Password\":\"" + password + "\" }", "", "");
+				string respo = this.post("{ \"Action\":\"Login\", \"Tenant\":\"" + JsonEscape(_hotelid) + "\", \"Usercode\":\"" + JsonEscape(user) + "\", \"Password\":\"" + JsonEscape(password) + "\" }", "", "");
 				JObject jtoken = JObject.Parse(respo);
 				if ((bool)jtoken["Success"])
 				{

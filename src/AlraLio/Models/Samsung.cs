@@ -44,7 +44,7 @@ namespace AlraLio.Models
 
         private void Log(string text)
         {
-            WriteLog.Text += DateTime.Now.ToString() + "--> " + text + Environment.NewLine;
+            WriteLog.Invoke(new Action(() => WriteLog.Text += DateTime.Now.ToString() + "--> " + text + Environment.NewLine));
         }
 
         private void Send(TcpClient client, string body)
@@ -56,7 +56,9 @@ namespace AlraLio.Models
 
         public void TcpClientConnet()
         {
-            Client = _SamsungClient != null && _SamsungClient.Client != null && !_SamsungClient.Connected ? _SamsungClient : new TcpClient();
+            TcpClient old = Client;
+            old?.Close();
+            Client = _SamsungClient != null && _SamsungClient != old && _SamsungClient.Client != null && !_SamsungClient.Connected ? _SamsungClient : new TcpClient();
             _SamsungClient = Client;
             Client.Connect(ClientServerIp, Convert.ToInt32(ClientServerPort));
             Log("Samsung santraline bağlanıldı. IP: " + ClientServerIp + " Port: " + ClientServerPort);
