@@ -34,7 +34,7 @@ namespace AlraLio
                 login(HotelId, _User, _Password, null);
 
                 Thread.Sleep(1000);
-                rd = post("{\r\n                     \"Action\":\"Select\",\r\n                     \"Object\":\"QA_HOTEL_WAKEUPCALL\",\r\n                     \"Select\":[\"ID\",\"ROOMNO\",\"WAKEUPDATE\",\"WAKEUPTIME\",\"RESID\",\"STATUS\"],\r\n                     \"Where\": [{ \"Column\":\"STATUS\", \"Operator\":\"=\" , \"Value\": [2,999] },{ \"Column\":\"HOTELID\", \"Operator\":\"=\" , \"Value\": \"" + HotelId.ToString() + "\" },{ \"Column\":\"WAKEUPDATE\", \"Operator\":\"=\" , \"Value\": \"" + DateTime.Now.ToString("yyyy-MM-dd") + "\" }],\r\n                     \"Paging\":{\"Current\":1,\"ItemsPerPage\":9999},\r\n                     \"TotalCount\": true,\r\n                     \"LoginToken\":\"" + loginToken + "\"}", "", "");
+                rd = post("{\r\n                     \"Action\":\"Select\",\r\n                     \"Object\":\"QA_HOTEL_WAKEUPCALL\",\r\n                     \"Select\":[\"ID\",\"ROOMNO\",\"WAKEUPDATE\",\"WAKEUPTIME\",\"RESID\",\"STATUS\"],\r\n                     \"Where\": [{ \"Column\":\"STATUS\", \"Operator\":\"IN\" , \"Value\": [2,999] },{ \"Column\":\"HOTELID\", \"Operator\":\"=\" , \"Value\": \"" + HotelId.ToString() + "\" },{ \"Column\":\"WAKEUPDATE\", \"Operator\":\"=\" , \"Value\": \"" + DateTime.Now.ToString("yyyy-MM-dd") + "\" }],\r\n                     \"Paging\":{\"Current\":1,\"ItemsPerPage\":9999},\r\n                     \"TotalCount\": true,\r\n                     \"LoginToken\":\"" + loginToken + "\"}", "", "");
 
             }
             JObject jsonObj = JObject.Parse(rd);
@@ -77,14 +77,16 @@ namespace AlraLio
                             cmd = "\x02" + cmd + KarelCheckSum(cmd) + "\x03";
                             AddLog("WakeUpCommand: " + cmd, null);
                             AddLog("WakeUp  Cmd: " + cmd, this.txtBilgiAkisi);
+                            bool sent = false;
 
                             if (SP != null)
                             {
                                 if (SP.IsOpen == true)
                                 {
                                     AddLog("Serial Port Is Open", null);
-                                    SendText(client, "\x02" + cmd + "\x03", null, SP);
+                                    SendText(client, cmd, null, SP);
                                     AddLog("Wakeup komutu gönderildi", txtBilgiAkisi);
+                                    sent = true;
                                 }
                             }
                             if (tcp != null)
@@ -95,9 +97,12 @@ namespace AlraLio
                                     Thread.Sleep(50);
                                     SendText(tcp, cmd, null, null);
                                     AddLog("Wakeup komutu gönderildi", txtBilgiAkisi);
+                                    sent = true;
                                 }
                             }
 
+                            if (!sent)
+                                continue;
                             try
                             {
                                 var resultbody = post("{\r\n                            \"Action\":\"Update\",\r\n                            \"Object\":\"HOTEL_WAKEUPCALL\",\r\n                            \"Row\":{\"ID\":\"" + jsonObj["ResultSets"][0][x]["ID"].ToString() + "\" ,\"HOTELID\": \"" + HotelId.ToString() + "\",\"STATUS\": \"" + 0.ToString() + "\" },\r\n                            \"LoginToken\":\"" + loginToken + "\"}", "", "");
@@ -448,7 +453,7 @@ namespace AlraLio
             Uri myUri = new Uri(url);
             WebRequest wr = WebRequest.Create(myUri);
             HttpWebRequest httpWebRequest = (HttpWebRequest)wr;
-            NetworkCredential netCred = new NetworkCredential("cdrapi", "CDR_API_PASSWORD");
+            NetworkCredential netCred = new NetworkCredential("cdrapi", ReadExeIni(HotelId, "EASYPMS", "SANTRAL", "GrandStream Api Password", ""));
             CredentialCache credCache = new CredentialCache();
             credCache.Add(myUri, "Digest", netCred);
             httpWebRequest.PreAuthenticate = true;

@@ -44,7 +44,7 @@ namespace AlraLio
             if (client != null)
             {
                 if (CBCS.Checked)
-                    SendText(client, KarelCheckSum(cmd));
+                    SendText(client, Convert.ToChar(Msg_STX) + cmd + KarelCheckSum(cmd) + Convert.ToChar(Msg_ETX));
                 else if (cbxCrc.Checked)
                     SendText(client, Convert.ToChar(Msg_STX) + cmd + CRCBUL(cmd) + Convert.ToChar(Msg_ETX));
                 else
@@ -170,10 +170,10 @@ namespace AlraLio
 
                             MisafirAdi = ConvertTRCharToENChar(MisafirAdi);
 
-                            for (int j = 0; j < arr.Count() - 1; j = j + 1)
+                            for (int j = 0; j < arr.Count(); j = j + 1)
                             {
                                 if (MisafirAdi.Any(x => x.ToString() == arr[j].ToString()))
-                                    MisafirAdi = MisafirAdi.Remove(j, 0);
+                                    MisafirAdi = MisafirAdi.Replace(arr[j].ToString(), "");
                             }
 
                             MisafirAdi = MisafirAdi.Replace("\\", "");
@@ -240,10 +240,10 @@ namespace AlraLio
 
                             MisafirAdi = ConvertTRCharToENChar(MisafirAdi);
 
-                            for (int j = 0; j < arr.Count() - 1; j = j + 1)
+                            for (int j = 0; j < arr.Count(); j = j + 1)
                             {
                                 if (MisafirAdi.Any(x => x.ToString() == arr[j].ToString()))
-                                    MisafirAdi = MisafirAdi.Remove(j, 0);
+                                    MisafirAdi = MisafirAdi.Replace(arr[j].ToString(), "");
                             }
 
                             MisafirAdi = MisafirAdi.Replace("\\", "");
@@ -325,10 +325,10 @@ namespace AlraLio
 
                             MisafirAdi = ConvertTRCharToENChar(MisafirAdi);
 
-                            for (int j = 0; j < arr.Count() - 1; j = j + 1)
+                            for (int j = 0; j < arr.Count(); j = j + 1)
                             {
                                 if (MisafirAdi.Any(x => x.ToString() == arr[j].ToString()))
-                                    MisafirAdi = MisafirAdi.Remove(j, 0);
+                                    MisafirAdi = MisafirAdi.Replace(arr[j].ToString(), "");
                             }
 
                             MisafirAdi = MisafirAdi.Replace("\\", "");
@@ -418,10 +418,11 @@ namespace AlraLio
                         if (PlayRoomIpTvAktif == "1")
                         {
                             var tcp = new TcpClient();
-                            IAsyncResult result = tcp.BeginConnect("192.168.40.10", 35001, null, null); bool success = result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(3000));
+                            IAsyncResult result = tcp.BeginConnect("192.168.40.10", 35001, null, null); bool success = result.AsyncWaitHandle.WaitOne(TimeSpan.FromMilliseconds(3000));
                             if (!success)
                             {
                                 AddLog("Ip tv bağlantısı sağlanamadı...", txtLogs);
+                                tcp.Close();
 
                             }
                             else
@@ -445,20 +446,20 @@ namespace AlraLio
 
                                 SendText(tcp, xmlMessageICT);
                                 AddLog(OdaNo + " nolu oda için Iptv cin komutu gönderildi", txtCInOutIslemleri);
-                                tcp.EndConnect(result);
                                 try
                                 {
+                                    tcp.EndConnect(result);
                                     tcp.GetStream().Close();
-                                    tcp.Close();
                                 }
                                 catch { }
+                                tcp.Close();
 
                                 var icHatServisiUri =
                                     "http://10.12.12.99/yonetim/service/zentator.php?action=cin&exten=[ICHAT]&room=[ODANO]&name=[SOYAD]%20[AD]";
                                 icHatServisiUri = icHatServisiUri.Replace("[ICHAT]", DahiliNo);
                                 icHatServisiUri = icHatServisiUri.Replace("[ODANO]", OdaNo);
-                                icHatServisiUri = icHatServisiUri.Replace("[SOYAD]", gName);
-                                icHatServisiUri = icHatServisiUri.Replace("[AD]", lName);
+                                icHatServisiUri = icHatServisiUri.Replace("[SOYAD]", Uri.EscapeDataString(gName));
+                                icHatServisiUri = icHatServisiUri.Replace("[AD]", Uri.EscapeDataString(lName));
                                 var icHatPostResult =
                                     get("", icHatServisiUri);
                             }
@@ -596,6 +597,7 @@ namespace AlraLio
             
             catch (Exception ex)
             {
+                AddLog(ex.Message);
             }
         }
 

@@ -44,7 +44,7 @@ namespace AlraLio
 
                 CmdDelayTime = ReadExeIni(HotelId, "EASYPMS", "SANTRAL", "Oda Komut Gonderim Bekleme Suresi", "1000");
 
-                StopBits = ReadExeIni(HotelId, "EASYPMS", "SANTRAL", "StopBits", "0");
+                StopBits = ReadExeIni(HotelId, "EASYPMS", "SANTRAL", "StopBits", "1");
 
                 AlcatelSantralAktif = ReadExeIni(HotelId, "EASYPMS", "SANTRAL", "ALCATEL Santral TCP/IP Aktif", "0");
                 NecSantralAktif = ReadExeIni(HotelId, "EASYPMS", "SANTRAL", "NEC Santral TCP/ IP Aktif", "0");
@@ -126,9 +126,9 @@ namespace AlraLio
                 {
                     SerialPortName = ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Santral Port Name", "COM1");
                     SP.PortName = SerialPortName;
-                    DataBits = ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "DataBits", "0");
+                    DataBits = ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "DataBits", "8");
                     Parity = ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Parity", "YOK");
-                    SP.BaudRate = Convert.ToInt32(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "BaudRate", "0"));
+                    SP.BaudRate = Convert.ToInt32(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "BaudRate", "9600"));
                     if (Parity == "YOK")
                     {
                         SP.Parity = System.IO.Ports.Parity.None;
@@ -424,9 +424,6 @@ namespace AlraLio
                 String data = null;
                 while (true)
                 {
-                    AddLog("AcceptTcpClient 1", txtBilgiAkisi);
-                    client = listener.AcceptTcpClient();
-                    AddLog("AcceptTcpClient 2", txtBilgiAkisi);
                     AddLog("Reading data...", txtBilgiAkisi);
                     AddLog("NetworkStream 1", txtBilgiAkisi);
                     NetworkStream stream = client.GetStream();
@@ -457,12 +454,17 @@ namespace AlraLio
                         { }
                         AddLog("Sent: " + data, txtBilgiAkisi);
                     }
+                    client.Close();
                     Thread.Sleep(1000);
+                    AddLog("AcceptTcpClient 1", txtBilgiAkisi);
+                    client = listener.AcceptTcpClient();
+                    AddLog("AcceptTcpClient 2", txtBilgiAkisi);
                 }
             }
             catch (Exception ex)
             {
                 AddLog("Error: " + ex.Message, txtBilgiAkisi);
+                listener?.Stop();
             }
         }
         public bool TcpRefresh()
