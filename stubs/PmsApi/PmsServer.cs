@@ -163,7 +163,7 @@ namespace PmsApi
             {
                 string value = row[(string)condition["Column"]] + "";
                 JToken wanted = condition["Value"];
-                bool ok = wanted is JArray list ? list.Any(v => v + "" == value) : wanted + "" == value;
+                bool ok = wanted is JArray list && (string)condition["Operator"] == "IN" ? list.Any(v => v + "" == value) : wanted + "" == value;
                 if (!ok)
                     return false;
             }

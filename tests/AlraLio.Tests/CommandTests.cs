@@ -78,6 +78,8 @@ namespace AlraLio.Tests
         {
             var (pms, pbx, app, client) = Direct("KarelSantralAktif");
             pms.Table("HOTEL_WAKEUPCALL")[0]["STATUS"] = status;
+            app.Form.Call("SendWakeUp", null, null);     // no link: nothing sent, the call stays unsent
+            Assert.Equal(status, pms.Rows("HOTEL_WAKEUPCALL")[0]["STATUS"] + "");
             app.Form.Call("SendWakeUp", client, null);
 
             Assert.True(pbx.WaitFor("\u0002" + command + Sum(command) + "\u0003", 5000), pbx.Received);
@@ -94,7 +96,19 @@ namespace AlraLio.Tests
             string date = DateTime.Today.ToString("dd/MM/yy", System.Globalization.CultureInfo.InvariantCulture);
             string command = "G 101 " + date + " 0730 0730";
             Assert.True(pbx.WaitFor("\u0002" + command + Xor(command) + "\u0003", 10000), pbx.Received);
+            Assert.Contains("H101 101", pbx.Received);
             Assert.True(Wait.Until(() => pms.Rows("HOTEL_WAKEUPCALL")[0]["STATUS"] + "" == "1"));
+        }
+
+        [Fact]
+        public void The_cycle_sends_on_the_link_it_is_handed_when_the_forms_link_is_unset()
+        {
+            var (pms, pbx, app, client) = Direct("KarelSantralAktif");
+            app.Form.Set("client", null);
+            new System.Threading.Thread(() => app.Form.SendCommand(client, null, false)) { IsBackground = true }.Start();
+
+            string checkin = "K101 A 101 Yilmaz Ahmet        [LNG]    [PSWD] 4     9.00      0" + Environment.NewLine;
+            Assert.True(pbx.WaitFor("\u0002" + checkin + Sum(checkin) + "\u0003"), pbx.Received);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace AlraLio.Tests
             var pms = new Pms();
             var app = Setup.Quiet(pms);
             pms.Table("HOTEL_ROOM")[2]["ROOMSTATEID"] = "0";
-            app.Form.RoomStatusUpdate("O 201     " + code);
+            app.Form.RoomStatusUpdate("O 999     2\n\nO 201     " + code);     // no room has extension 999
             Assert.Equal(code, pms.Rows("HOTEL_ROOM")[2]["ROOMSTATEID"] + "");
         }
 
@@ -106,10 +106,9 @@ namespace AlraLio.Tests
                 .Config("Santral Server Mode Port", port.ToString());
             var app = Setup.Quiet(pms);
 
-            TcpClient first = null, second = null;
+            TcpClient first = null;
             Assert.True(Wait.Until(() => { try { first = new TcpClient("127.0.0.1", port); return true; } catch (SocketException) { return false; } }));
-            second = new TcpClient("127.0.0.1", port);
-            var stream = second.GetStream();
+            var stream = first.GetStream();
             var request = Encoding.ASCII.GetBytes("LS|DA261210|TI083000|");
             stream.Write(request, 0, request.Length);
             stream.ReadTimeout = 20000;
@@ -119,7 +118,6 @@ namespace AlraLio.Tests
             Assert.StartsWith("<message><command>checkin</command>", answer);
             Assert.Equal("LS|DA261210|TI083000|", (string)pms.Rows("AVAYA_IPPBX").Single()["BODY"]);
             first.Close();
-            second.Close();
         }
     }
 }

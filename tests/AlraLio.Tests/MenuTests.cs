@@ -59,7 +59,7 @@ namespace AlraLio.Tests
         [Theory]
         [InlineData("", "\u0002G 101\u0003")]
         [InlineData("cbxCrc", "\u0002G 101{XOR}\u0003")]
-        [InlineData("CBCS", "{SUM}")]
+        [InlineData("CBCS", "\u0002G 101{SUM}\u0003")]
         public void Komut_Test_sends_the_typed_command_as_the_boxes_say(string box, string expected)
         {
             var pbx = new FakePbx();
@@ -96,8 +96,17 @@ namespace AlraLio.Tests
             app.Ui(() => app.Form.Get<TextBox>("txtLogs").Text = new string('x', 40000));
             Assert.Equal("", app.Text("txtLogs"));
 
+            // a log box that keeps failing: AddLog gives up instead of calling itself for ever
+            app.Form.Set("txtLogs", new BrokenBox());
+            app.Form.AddLog("kutu bozuk");
+
             Click(app, "cikisToolStripMenuItem");
             Assert.True(Wait.Until(() => app.Ended));
+        }
+
+        class BrokenBox : TextBox
+        {
+            public override string Text { get => throw new ObjectDisposedException("txtLogs"); set => throw new ObjectDisposedException("txtLogs"); }
         }
     }
 }

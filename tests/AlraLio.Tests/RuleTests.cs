@@ -67,6 +67,7 @@ namespace AlraLio.Tests
         [InlineData("GorusmeIsle")]
         [InlineData("CheckInGonder")]
         [InlineData("processCommand")]
+        [InlineData("SendWakeUp")]
         public void A_refused_token_means_a_new_login_and_the_request_again(string job)
         {
             var pms = new Pms();
@@ -88,12 +89,36 @@ namespace AlraLio.Tests
                 app.Form.Call("CheckInGonder", client, null);
                 Assert.Contains(pms.Rows("HOTEL_INTERFACE_CHECKIN"), r => (string)r["RESID"] == "5001");
             }
+            else if (job == "SendWakeUp")
+            {
+                app.Form.Call("SendWakeUp", client, null);
+                Assert.Equal("0", pms.Rows("HOTEL_WAKEUPCALL")[0]["STATUS"] + "");
+            }
             else
             {
                 Assert.StartsWith("LA|DA", app.Form.processCommand("LS|DA261210|TI083000|"));
                 Assert.Single(pms.Rows("AVAYA_IPPBX"));
             }
             Assert.NotEqual(token, app.Form.Get<string>("loginToken"));
+        }
+
+        [Fact]
+        public void Split_cuts_at_each_delimiter_and_CRCBUL2_is_the_xor_byte()
+        {
+            var form = Setup.Quiet(new Pms()).Form;
+            var parts = new System.Collections.Generic.List<string>();
+            form.Split("|", "PS|RN101|DU45", parts);
+            Assert.Equal(new[] { "PS", "RN101", "DU45" }, parts);
+            Assert.Equal((byte)"G 101".Aggregate(0, (x, c) => x ^ c), form.CRCBUL2("G 101"));
+        }
+
+        [Fact]
+        public void getApiUrl_joins_the_PMS_address_and_the_request_and_get_reads_the_answer()
+        {
+            var pms = new Pms();
+            var form = Setup.Quiet(pms).Form;
+            Assert.Equal(pms.Url + "Select/HOTEL_ROOM", form.getApiUrl("{ \"Action\":\"Select\", \"Object\":\"HOTEL_ROOM\" }"));
+            Assert.Contains("Success", (string)form.Call("get", "", pms.Url));
         }
 
         [Fact]

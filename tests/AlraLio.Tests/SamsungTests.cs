@@ -28,6 +28,15 @@ namespace AlraLio.Tests
             Assert.Equal("4.5", (string)Setup.Call(pms, "101")?["PRICE"]);
             Assert.Equal("24", (string)Setup.Call(pms, "102")?["PRICE"]);
             Assert.Equal("90", (string)pms.Rows("HOTEL_CALLLOGS").First()["DURATION"]);
+
+            // the PBX drops the link: the write that fails connects again and logs in anew (SendText)
+            link.Drop();
+            var samsungLink = app.Form.Get<System.Net.Sockets.TcpClient>("client");
+            Assert.True(Wait.Until(() =>
+            {
+                try { app.Form.Call("SendText", samsungLink, "ALIVE", null, null); } catch (System.Exception) { }
+                return link.Received.Split(new[] { "LOGIN|" }, System.StringSplitOptions.None).Length == 3;
+            }), link.Received);
             app.Stop();
         }
     }

@@ -49,9 +49,13 @@ namespace AlraLio.Tests
 
     public class SerialTests
     {
-        static App Start(Pms pms, Pty pty) => App.Start(pms.Config("KAREL Santral TCP/IP Aktif", "0").Config("Santral Port Aktif", "1")
-            .Config("Santral Port Name", pty.ProgramEnd).Config("BaudRate", "9600").Config("DataBits", "8").Config("StopBits", "1")
-            .Config("Cin/Cout Gönder", "0"));
+        static App Start(Pms pms, Pty pty, bool portSettings = true)
+        {
+            pms.Config("KAREL Santral TCP/IP Aktif", "0").Config("Santral Port Aktif", "1").Config("Santral Port Name", pty.ProgramEnd).Config("Cin/Cout Gönder", "0");
+            if (portSettings)
+                pms.Config("BaudRate", "9600").Config("DataBits", "8").Config("StopBits", "1");
+            return App.Start(pms);
+        }
 
         // Mono never raises SerialPort.DataReceived: the test raises it as the framework would
         static void DataReceived(App app) => app.Form.Call("SP_DataReceived", app.Form.Get<SerialPort>("SP"), null);
@@ -73,6 +77,11 @@ namespace AlraLio.Tests
             int keepAlives = pty.Received.Split('$').Length;
             app.Ui(() => app.Form.Call("TMACK_Tick", null, EventArgs.Empty));
             Assert.True(Wait.Until(() => pty.Received.Split('$').Length > keepAlives), pty.Received);
+
+            string wakeup = "K101 I 101 \r\n";
+            app.Form.Call("SendWakeUp", null, app.Form.Get<SerialPort>("SP"));
+            Assert.True(pty.WaitFor("\u0002" + wakeup + ((byte)wakeup.Sum(c => c)).ToString("X") + "\u0003"), pty.Received);
+            Assert.DoesNotContain("\u0002\u0002", pty.Received);
             app.Form.Get<SerialPort>("SP").Close();
         }
 
@@ -81,7 +90,7 @@ namespace AlraLio.Tests
         {
             var pms = new Pms();
             var pty = new Pty();
-            var app = Start(pms, pty);
+            var app = Start(pms, pty, portSettings: false);     // BaudRate, DataBits and StopBits unset: the port opens with the defaults
             app.Form.Set("AvayaSantralAktif", "1");
             var sp = app.Form.Get<SerialPort>("SP");
 
