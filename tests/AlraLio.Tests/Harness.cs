@@ -258,16 +258,23 @@ namespace AlraLio.Tests
 
         public string Text(string box) => Ui(() => Form.Get<TextBox>(box).Text);
 
-        // Lets the read loops of this run end, so that the next test has the machine to itself
+        // Parks the read loops of this run, so that the next case has the machine to itself: ClientOnRead connects
+        // again when its link closes and polls TMACK.Enabled on every pass, without pause
         public void Stop()
         {
             if (Ended) return;
             Ui(() => Form.Get<System.Windows.Forms.Timer>("TMACK").Stop());
+            Form.Set("TMACK", new ParkingTimer());
             Form.Get<TcpClient>("client")?.Close();
             var samsung = Form.Get<AlraLio.Models.Samsung>("Smg");
             samsung?.Client?.Close();
             samsung?.Client2?.Close();
             Thread.Sleep(500);
+        }
+
+        private sealed class ParkingTimer : System.Windows.Forms.Timer
+        {
+            public override bool Enabled { get { Thread.Sleep(Timeout.Infinite); return false; } }
         }
     }
 }
