@@ -607,7 +607,7 @@ namespace AlraLio
                     if (strValues != null) {
 
                         if (strValues.Count() > 11) {
-                            strDate = strValues[Msg_Lf].ToString();
+                            strDate = strValues[10].ToString();
                             strTime = strValues[11].ToString();
                             strTelefonNo = strValues[6].ToString();
                             strHatNo = strValues[2].ToString();
@@ -731,14 +731,14 @@ namespace AlraLio
 
                                 if (strUcret == "0.00" || strUcret.Trim() == "0") {
                                     if (strTelefonNo.Substring(0, 2) == "00" && strTelefonNo.Substring(0, 4) != "0090") {
-                                        if (System.Convert.ToInt32(strDuration) > Msg_Lf) {
+                                        if (System.Convert.ToInt32(strDuration) > 10) {
                                             var b = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Dışı Kontör Fiyatı", "0").Replace(".", ","));
                                             iApt = 0;
                                             strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                                         }
                                     }
                                     else {
-                                        if (System.Convert.ToInt32(strDuration) > Msg_Lf) {
+                                        if (System.Convert.ToInt32(strDuration) > 10) {
                                             var b = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt İçi Kontör Fiyatı", "0").Replace(".", ","));
                                             iApt = 1;
                                             strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
@@ -825,12 +825,12 @@ namespace AlraLio
                 }
 
                 if (KarelSantralAktif.Trim() == "1" ||SerialPortAktif=="1") {
-                    val = val.Replace(Convert.ToString((char)5), "");
-                    val = val.Replace(Convert.ToString((char)6), "");
-                    val = val.Replace(Convert.ToString((char)3), "");
+                    val = val.Replace(Convert.ToString((char)Msg_ENQ), "");
+                    val = val.Replace(Convert.ToString((char)Msg_ACK), "");
+                    val = val.Replace(Convert.ToString((char)Msg_ETX), "");
                     val = val.Replace("\r", "");
                     val = val.Replace("\n", "");
-                    val = val.Replace(Convert.ToString((char)2), "");
+                    val = val.Replace(Convert.ToString((char)Msg_STX), "");
                     if (val[0].ToString() == "K" || val.Contains("K") || val[0].ToString() == "D" ||
                         val[0].ToString() == "N" || val[0].ToString() == "L" || val[0].ToString() == "I" ||
                         val[0].ToString() == "#" || threeCxAktif == "1") {
@@ -847,12 +847,12 @@ namespace AlraLio
                             else if (val[0].ToString() == "L") strIndex = "L";
                             else if (val[0].ToString() == "I") strIndex = "I";
                             string strSubstrCmd = strCagri;
-                            strSubstrCmd = strSubstrCmd.Replace(Convert.ToString((char)5), "");
-                            strSubstrCmd = strSubstrCmd.Replace(Convert.ToString((char)6), "");
-                            strSubstrCmd = strSubstrCmd.Replace(Convert.ToString((char)3), "");
+                            strSubstrCmd = strSubstrCmd.Replace(Convert.ToString((char)Msg_ENQ), "");
+                            strSubstrCmd = strSubstrCmd.Replace(Convert.ToString((char)Msg_ACK), "");
+                            strSubstrCmd = strSubstrCmd.Replace(Convert.ToString((char)Msg_ETX), "");
                             strSubstrCmd = strSubstrCmd.Replace("\r", "");
                             strSubstrCmd = strSubstrCmd.Replace("\n", "");
-                            strSubstrCmd = strSubstrCmd.Replace(Convert.ToString((char)2), "");
+                            strSubstrCmd = strSubstrCmd.Replace(Convert.ToString((char)Msg_STX), "");
 
 
                             strSubstrCmd = strSubstrCmd.Substring(strSubstrCmd.IndexOf(strIndex));
@@ -906,7 +906,7 @@ namespace AlraLio
 
 
                                     }
-                                    else if (System.Convert.ToInt32(strDuration) > Msg_Lf) {
+                                    else if (System.Convert.ToInt32(strDuration) > 10) {
                                         var b = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Dışı Kontör Fiyatı", "0").Replace(".", ","));
                                         iApt = 0;
                                         strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
@@ -926,7 +926,7 @@ namespace AlraLio
 
 
                                     }
-                                    else if (System.Convert.ToInt32(strDuration) > Msg_Lf) {
+                                    else if (System.Convert.ToInt32(strDuration) > 10) {
                                         var b = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt İçi Kontör Fiyatı", "0").Replace(".", ","));
                                         iApt = 1;
                                         strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
@@ -1004,12 +1004,12 @@ namespace AlraLio
                 }
                 if (threeCxAktif == "1")
                 {
-                    val = val.Replace(Convert.ToString((char)5), "");
-                    val = val.Replace(Convert.ToString((char)6), "");
-                    val = val.Replace(Convert.ToString((char)3), "");
+                    val = val.Replace(Convert.ToString((char)Msg_ENQ), "");
+                    val = val.Replace(Convert.ToString((char)Msg_ACK), "");
+                    val = val.Replace(Convert.ToString((char)Msg_ETX), "");
                     val = val.Replace("\r", "");
                     val = val.Replace("\n", "");
-                    val = val.Replace(Convert.ToString((char)2), "");
+                    val = val.Replace(Convert.ToString((char)Msg_STX), "");
 
                     if (val.Split(',').Count()>1)
                     {
@@ -1022,12 +1022,12 @@ namespace AlraLio
                         foreach (string strCagri in tumCagrilar)
                         {
                             string strSubstrCmd = strCagri;
-                            strSubstrCmd = strSubstrCmd.Replace(Convert.ToString((char)5), "");
-                            strSubstrCmd = strSubstrCmd.Replace(Convert.ToString((char)6), "");
-                            strSubstrCmd = strSubstrCmd.Replace(Convert.ToString((char)3), "");
+                            strSubstrCmd = strSubstrCmd.Replace(Convert.ToString((char)Msg_ENQ), "");
+                            strSubstrCmd = strSubstrCmd.Replace(Convert.ToString((char)Msg_ACK), "");
+                            strSubstrCmd = strSubstrCmd.Replace(Convert.ToString((char)Msg_ETX), "");
                             strSubstrCmd = strSubstrCmd.Replace("\r", "");
                             strSubstrCmd = strSubstrCmd.Replace("\n", "");
-                            strSubstrCmd = strSubstrCmd.Replace(Convert.ToString((char)2), "");
+                            strSubstrCmd = strSubstrCmd.Replace(Convert.ToString((char)Msg_STX), "");
                             string[] strSubstrCmds = strSubstrCmd.Split(',');
 
                             if (strSubstrCmd == null || strSubstrCmd == "")
@@ -1065,7 +1065,7 @@ namespace AlraLio
 
 
                                     }
-                                    else if (System.Convert.ToInt32(strDuration) > Msg_Lf)
+                                    else if (System.Convert.ToInt32(strDuration) > 10)
                                     {
                                         var b = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Dışı Kontör Fiyatı", "6.00").Replace(".", ","));
                                         iApt = 0;
@@ -1427,14 +1427,14 @@ namespace AlraLio
                             int strApt = 0;
 
                             if (strTelefonNo.Substring(0, 2) == "00" && strTelefonNo.Substring(0, 4) != "0090") {
-                                if (System.Convert.ToInt32(strDuration) > Msg_Lf) {
+                                if (System.Convert.ToInt32(strDuration) > 10) {
                                     var b = YDKontorFiyat;
                                     strApt = 0;
                                     strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                                 }
                             }
                             else {
-                                if (System.Convert.ToInt32(strDuration) > Msg_Lf) {
+                                if (System.Convert.ToInt32(strDuration) > 10) {
                                     var b = YIKontorFiyat;
                                     strApt = 1;
                                     strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");

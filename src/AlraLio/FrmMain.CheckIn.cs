@@ -21,9 +21,6 @@ namespace AlraLio
 {
     public partial class FrmMain : Form
     {
-        public const int Msg_STX = 2;
-        public const int Msg_ETX = 3;
-
         private void button3_Click(object sender, EventArgs e)
         {
             var TestCommand = txtKomutTest.Text;
@@ -32,7 +29,7 @@ namespace AlraLio
             {
                 if (cbAck.Checked)
                 {
-                    SendText(null, Convert.ToChar(6).ToString(), null, SP);
+                    SendText(null, Convert.ToChar(Msg_ACK).ToString(), null, SP);
                 }
                 if (CBCS.Checked)
                     SendText(null, Convert.ToChar(Msg_STX) + cmd + CRCBUL(cmd) + Convert.ToChar(Msg_ETX), null,
@@ -352,8 +349,8 @@ namespace AlraLio
 
                                 MisafirAdi = TrTemizle(MisafirAdi);
 
-                                if (MisafirAdi.Length < Msg_NAK)
-                                    while (MisafirAdi.Length < Msg_NAK)
+                                if (MisafirAdi.Length < 21)
+                                    while (MisafirAdi.Length < 21)
                                     {
                                         MisafirAdi = MisafirAdi + " ";
                                     }
@@ -563,12 +560,12 @@ namespace AlraLio
                 }
                 else if (SerialPortAktif == "1" && ControlCommandActive == "1")
                 {
-                    SendText(null, Convert.ToChar(2) + "$" + "FFFF" + Convert.ToChar(3), null, SP);
+                    SendText(null, Convert.ToChar(Msg_STX) + "$" + "FFFF" + Convert.ToChar(Msg_ETX), null, SP);
                     return;
                 }
                 else if (KarelSantralAktif == "1" && ControlCommandActive == "1")
                 {
-                    SendText(client, Convert.ToChar(2) + "$" + "FFFF" + Convert.ToChar(3));
+                    SendText(client, Convert.ToChar(Msg_STX) + "$" + "FFFF" + Convert.ToChar(Msg_ETX));
                     AddLog("Kontrol komutu gönderildi");
                     return;
                 }
@@ -587,7 +584,7 @@ namespace AlraLio
                 }
                 else if (AlcatelSantralAktif == "1" && ControlCommandActive == "1")
                 {
-                    SendText(client, Convert.ToChar(2) + "$" + "FFFF" + Convert.ToChar(3));
+                    SendText(client, Convert.ToChar(Msg_STX) + "$" + "FFFF" + Convert.ToChar(Msg_ETX));
                     return;
                 }
 

@@ -27,8 +27,8 @@ namespace AlraLio
     {
         private string BearerToken = "";
 
-        public const int Msg_Start = 0x02;
-        public const int Msg_End = 0x03;
+        public const int Msg_STX = 0x02;
+        public const int Msg_ETX = 0x03;
         public const int Msg_ENQ = 0x05;
         public const int Msg_ACK = 0x06;
         public const int Msg_NAK = 0x15;
