@@ -100,15 +100,13 @@ namespace AlraLio
 
                         if (strTelefonNo.Substring(0, 2) == "00" && strTelefonNo.Substring(0, 4) != "0090") {
                             if (System.Convert.ToInt32(strKontor) > 0) {
-                                var b = YDKontorFiyat;
                                 iApt = 0;
-                                strUcret = (b * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
+                                strUcret = (YDKontorFiyat * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
                             }
                             else
                             {
-                                var b = YDKontorFiyat;
                                 iApt = 0;
-                                strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
+                                strUcret = (YDKontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                             }
                         }
                         else {
@@ -116,15 +114,13 @@ namespace AlraLio
                                 strKontor = "0";
                             }
                             if (System.Convert.ToInt32(strKontor) > 0) {
-                                var b = YIKontorFiyat;
                                 iApt = 1;
-                                strUcret = (b * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
+                                strUcret = (YIKontorFiyat * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
                             }
                             else
                             {
-                                var b = YIKontorFiyat;
                                 iApt = 1;
-                                strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
+                                strUcret = (YIKontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                             }
 
                         }
@@ -164,9 +160,9 @@ namespace AlraLio
                         JObject joJson = Newtonsoft.Json.Linq.JObject.Parse(sql);
                         if (!((bool)joJson["Success"])) {
 
-                            AddLog(((object)joJson["Message"]).ToString());
+                            AddLog(joJson["Message"].ToString());
                             Thread.Sleep(1000);
-                            txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + ((object)joJson["Message"]).ToString() + " EXTENSION: " + strDahili.Trim() +
+                            txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + joJson["Message"].ToString() + " EXTENSION: " + strDahili.Trim() +
                                                 " CALLERPHONE: " + strPhoneNumber.Trim() + " CALLTIME: " + dteTarih + " DURATION: " + strDurationString.Trim() + Environment.NewLine;
 
                         }
@@ -226,15 +222,13 @@ namespace AlraLio
                     {
                         if (System.Convert.ToInt32(strKontor) > 0)
                         {
-                            var b = YDKontorFiyat;
                             iAPT = 0;
-                            strUcret = (b * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
+                            strUcret = (YDKontorFiyat * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
                         }
                         else
                         {
-                            var b = YDKontorFiyat;
                             iAPT = 0;
-                            strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
+                            strUcret = (YDKontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                         }
                     }
                     else
@@ -245,15 +239,13 @@ namespace AlraLio
                         }
                         if (System.Convert.ToInt32(strKontor) > 0)
                         {
-                            var b = YIKontorFiyat;
                             iAPT = 1;
-                            strUcret = (b * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
+                            strUcret = (YIKontorFiyat * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
                         }
                         else
                         {
-                            var b = YIKontorFiyat;
                             iAPT = 1;
-                            strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
+                            strUcret = (YIKontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                         }
                     }
 
@@ -305,9 +297,9 @@ namespace AlraLio
 
                     if (!((bool)joJson["Success"]))
                     {
-                        AddLog(((object)joJson["Message"]).ToString());
+                        AddLog(joJson["Message"].ToString());
                         Thread.Sleep(1000);
-                        txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + ((object)joJson["Message"]).ToString() + " EXTENSION: " + strDahili.Trim() +
+                        txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + joJson["Message"].ToString() + " EXTENSION: " + strDahili.Trim() +
                                              " CALLERPHONE: " + strPhoneNumber.Trim() + " CALLTIME: " + dteTarih + " DURATION: " + strDurationString.Trim() + Environment.NewLine;
 
 
@@ -375,15 +367,13 @@ namespace AlraLio
                     {
                         if (System.Convert.ToInt32(strKontor) > 0)
                         {
-                            var b = YDKontorFiyat;
                             iAPT = 0;
-                            strUcret = (b * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
+                            strUcret = (YDKontorFiyat * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
                         }
                         else
                         {
-                            var b = YDKontorFiyat;
                             iAPT = 0;
-                            strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
+                            strUcret = (YDKontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                         }
                     }
                     else
@@ -394,15 +384,13 @@ namespace AlraLio
                         }
                         if (System.Convert.ToInt32(strKontor) > 0)
                         {
-                            var b = YIKontorFiyat;
                             iAPT = 1;
-                            strUcret = (b * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
+                            strUcret = (YIKontorFiyat * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
                         }
                         else
                         {
-                            var b = YIKontorFiyat;
                             iAPT = 1;
-                            strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
+                            strUcret = (YIKontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                         }
                     }
 
@@ -454,9 +442,9 @@ namespace AlraLio
 
                     if (!((bool)joJson["Success"]))
                     {
-                        AddLog(((object)joJson["Message"]).ToString());
+                        AddLog(joJson["Message"].ToString());
                         Thread.Sleep(1000);
-                        txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + ((object)joJson["Message"]).ToString() + " EXTENSION: " + strDahili.Trim() +
+                        txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + joJson["Message"].ToString() + " EXTENSION: " + strDahili.Trim() +
                                              " CALLERPHONE: " + strPhoneNumber.Trim() + " CALLTIME: " + dteTarih + " DURATION: " + strDurationString.Trim() + Environment.NewLine;
 
 
@@ -508,14 +496,14 @@ namespace AlraLio
 
                     if (strPhoneNumber.Length > 4) {
                         if (strPhoneNumber.Substring(0, 2) == "00" && strPhoneNumber.Substring(0, 4) != "0090") {
-                            var b = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Dışı Kontör Fiyatı", "0").Replace(".", ","));
+                            var kontorFiyat = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Dışı Kontör Fiyatı", "0").Replace(".", ","));
                             iApt = 0;
-                            strUcret = (b * System.Convert.ToInt32(strKontor ?? "0")).ToString().Replace(",", ".");
+                            strUcret = (kontorFiyat * System.Convert.ToInt32(strKontor ?? "0")).ToString().Replace(",", ".");
                         }
                         else {
-                            var b = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt İçi Kontör Fiyatı", "0").Replace(".", ","));
+                            var kontorFiyat = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt İçi Kontör Fiyatı", "0").Replace(".", ","));
                             iApt = 1;
-                            strUcret = (b * System.Convert.ToInt32(strKontor ?? "0")).ToString().Replace(",", ".");
+                            strUcret = (kontorFiyat * System.Convert.ToInt32(strKontor ?? "0")).ToString().Replace(",", ".");
                         }
 
 
@@ -563,9 +551,9 @@ namespace AlraLio
                     JObject joJson = Newtonsoft.Json.Linq.JObject.Parse(sql);
 
                     if (!((bool)joJson["Success"])) {
-                        AddLog(((object)joJson["Message"]).ToString());
+                        AddLog(joJson["Message"].ToString());
                         Thread.Sleep(1000);
-                        txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + ((object)joJson["Message"]).ToString() + " EXTENSION: " + strDahili.Trim() +
+                        txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + joJson["Message"].ToString() + " EXTENSION: " + strDahili.Trim() +
                                              " CALLERPHONE: " + strPhoneNumber.Trim() + " CALLTIME: " + dteTarih + " DURATION: " + strDurationString.Trim() + Environment.NewLine;
 
 
@@ -645,7 +633,7 @@ namespace AlraLio
 
                             if (namecount > 0) {
                                 if (jsonobj[0].Count() > 0) {
-                                    _name = ((object)jsonobj[0][0]["NAME"]).ToString();
+                                    _name = jsonobj[0][0]["NAME"].ToString();
                                 }
                             }
 
@@ -678,9 +666,9 @@ namespace AlraLio
                             JObject joJson = Newtonsoft.Json.Linq.JObject.Parse(sql);
 
                             if (!((bool)joJson["Success"])) {
-                                MessageBox.Show(((object)joJson["Message"]).ToString());
+                                MessageBox.Show(joJson["Message"].ToString());
                                 Thread.Sleep(1000);
-                                txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + ((object)joJson["Message"]).ToString() + " EXTENSION: " + strDahili.Trim()
+                                txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + joJson["Message"].ToString() + " EXTENSION: " + strDahili.Trim()
                                                     + " CALLERPHONE: " + strPhoneNumber.Trim() + " CALLTIME: " + dteTarih + " DURATION: " + strDurationString.Trim() + Environment.NewLine;
 
 
@@ -732,16 +720,16 @@ namespace AlraLio
                                 if (strUcret == "0.00" || strUcret.Trim() == "0") {
                                     if (strTelefonNo.Substring(0, 2) == "00" && strTelefonNo.Substring(0, 4) != "0090") {
                                         if (System.Convert.ToInt32(strDuration) > 10) {
-                                            var b = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Dışı Kontör Fiyatı", "0").Replace(".", ","));
+                                            var kontorFiyat = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Dışı Kontör Fiyatı", "0").Replace(".", ","));
                                             iApt = 0;
-                                            strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
+                                            strUcret = (kontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                                         }
                                     }
                                     else {
                                         if (System.Convert.ToInt32(strDuration) > 10) {
-                                            var b = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt İçi Kontör Fiyatı", "0").Replace(".", ","));
+                                            var kontorFiyat = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt İçi Kontör Fiyatı", "0").Replace(".", ","));
                                             iApt = 1;
-                                            strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
+                                            strUcret = (kontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                                         }
                                     }
                                 }
@@ -770,7 +758,7 @@ namespace AlraLio
 
                                 if (namecount > 0) {
                                     if (jsonobj[0].Count() > 0) {
-                                        _name = ((object)jsonobj[0][0]["NAME"]).ToString();
+                                        _name = jsonobj[0][0]["NAME"].ToString();
                                     }
                                 }
 
@@ -804,9 +792,9 @@ namespace AlraLio
                                 JObject joJson = Newtonsoft.Json.Linq.JObject.Parse(sql);
 
                                 if (!((bool)joJson["Success"])) {
-                                    AddLog(((object)joJson["Message"]).ToString());
+                                    AddLog(joJson["Message"].ToString());
                                     Thread.Sleep(1000);
-                                    txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + ((object)joJson["Message"]).ToString() + " EXTENSION: " + strDahili.Trim() +
+                                    txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + joJson["Message"].ToString() + " EXTENSION: " + strDahili.Trim() +
                                                         " CALLERPHONE: " + strPhoneNumber.Trim() + " CALLTIME: " + dteTarih + " DURATION: " + strDurationString.Trim() + Environment.NewLine;
 
 
@@ -900,16 +888,16 @@ namespace AlraLio
                                         strKontor = "0";
                                     }
                                     if (System.Convert.ToInt32(strKontor) > 0) {
-                                        var b = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Dışı Kontör Fiyatı", "0").Replace(".", ","));
+                                        var kontorFiyat = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Dışı Kontör Fiyatı", "0").Replace(".", ","));
                                         iApt = 0;
-                                        strUcret = (b * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
+                                        strUcret = (kontorFiyat * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
 
 
                                     }
                                     else if (System.Convert.ToInt32(strDuration) > 10) {
-                                        var b = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Dışı Kontör Fiyatı", "0").Replace(".", ","));
+                                        var kontorFiyat = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Dışı Kontör Fiyatı", "0").Replace(".", ","));
                                         iApt = 0;
-                                        strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
+                                        strUcret = (kontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                                     }
 
 
@@ -920,16 +908,16 @@ namespace AlraLio
                                         strKontor = "0";
                                     }
                                     if (System.Convert.ToInt32(strKontor) > 0) {
-                                        var b = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt İçi Kontör Fiyatı", "0").Replace(".", ","));
+                                        var kontorFiyat = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt İçi Kontör Fiyatı", "0").Replace(".", ","));
                                         iApt = 0;
-                                        strUcret = (b * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
+                                        strUcret = (kontorFiyat * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
 
 
                                     }
                                     else if (System.Convert.ToInt32(strDuration) > 10) {
-                                        var b = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt İçi Kontör Fiyatı", "0").Replace(".", ","));
+                                        var kontorFiyat = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt İçi Kontör Fiyatı", "0").Replace(".", ","));
                                         iApt = 1;
-                                        strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
+                                        strUcret = (kontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                                     }
                                 }
 
@@ -954,7 +942,7 @@ namespace AlraLio
 
                             if (namecount > 0) {
                                 if (jsonobj[0].Count() > 0) {
-                                    _name = ((object)jsonobj[0][0]["NAME"]).ToString();
+                                    _name = jsonobj[0][0]["NAME"].ToString();
                                 }
                             }
 
@@ -987,9 +975,9 @@ namespace AlraLio
                             JObject joJson = Newtonsoft.Json.Linq.JObject.Parse(sql);
 
                             if (!((bool)joJson["Success"])) {
-                                AddLog(((object)joJson["Message"]).ToString());
+                                AddLog(joJson["Message"].ToString());
                                 Thread.Sleep(1000);
-                                txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + ((object)joJson["Message"]).ToString() + " EXTENSION: " + strDahili.Trim() + " CALLERPHONE: " + strPhoneNumber.Trim() + " CALLTIME: " + dteTarih + " DURATION: " + strDurationString.Trim() + Environment.NewLine;
+                                txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + joJson["Message"].ToString() + " EXTENSION: " + strDahili.Trim() + " CALLERPHONE: " + strPhoneNumber.Trim() + " CALLTIME: " + dteTarih + " DURATION: " + strDurationString.Trim() + Environment.NewLine;
 
 
                             }
@@ -1059,17 +1047,17 @@ namespace AlraLio
                                     }
                                     if (System.Convert.ToInt32(strKontor) > 0)
                                     {
-                                        var b = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Dışı Kontör Fiyatı", "6.00").Replace(".", ","));
+                                        var kontorFiyat = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Dışı Kontör Fiyatı", "6.00").Replace(".", ","));
                                         iApt = 0;
-                                        strUcret = (b * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
+                                        strUcret = (kontorFiyat * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
 
 
                                     }
                                     else if (System.Convert.ToInt32(strDuration) > 10)
                                     {
-                                        var b = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Dışı Kontör Fiyatı", "6.00").Replace(".", ","));
+                                        var kontorFiyat = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Dışı Kontör Fiyatı", "6.00").Replace(".", ","));
                                         iApt = 0;
-                                        strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
+                                        strUcret = (kontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                                     }
 
 
@@ -1083,17 +1071,17 @@ namespace AlraLio
                                     }
                                     if (System.Convert.ToInt32(strKontor) > 0)
                                     {
-                                        var b = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt İçi Kontör Fiyatı", "3.00").Replace(".", ","));
+                                        var kontorFiyat = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt İçi Kontör Fiyatı", "3.00").Replace(".", ","));
                                         iApt = 0;
-                                        strUcret = (b * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
+                                        strUcret = (kontorFiyat * System.Convert.ToDouble(strKontor)).ToString().Replace(",", ".");
 
 
                                     }
                                     else if (System.Convert.ToInt32(strDuration) > 0)
                                     {
-                                        var b = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt İçi Kontör Fiyatı", "3.00").Replace(".", ","));
+                                        var kontorFiyat = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt İçi Kontör Fiyatı", "3.00").Replace(".", ","));
                                         iApt = 1;
-                                        strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
+                                        strUcret = (kontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                                     }
                                 }
 
@@ -1123,7 +1111,7 @@ namespace AlraLio
                             {
                                 if (jsonobj[0].Count() > 0)
                                 {
-                                    _name = ((object)jsonobj[0][0]["NAME"]).ToString();
+                                    _name = jsonobj[0][0]["NAME"].ToString();
                                 }
                             }
 
@@ -1159,9 +1147,9 @@ namespace AlraLio
 
                             if (!((bool)joJson["Success"]))
                             {
-                                AddLog(((object)joJson["Message"]).ToString());
+                                AddLog(joJson["Message"].ToString());
                                 Thread.Sleep(1000);
-                                txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + ((object)joJson["Message"]).ToString() + " EXTENSION: " + strDahili.Trim() + " CALLERPHONE: " + strPhoneNumber.Trim() + " CALLTIME: " + dteTarih + " DURATION: " + strDurationString.Trim() + Environment.NewLine;
+                                txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + joJson["Message"].ToString() + " EXTENSION: " + strDahili.Trim() + " CALLERPHONE: " + strPhoneNumber.Trim() + " CALLTIME: " + dteTarih + " DURATION: " + strDurationString.Trim() + Environment.NewLine;
 
 
                             }
@@ -1196,7 +1184,7 @@ namespace AlraLio
                     strUcret = val.Substring(66, 4);
                     strDuration = SureHesapla(strDuration);
 
-                    double dYurtIciKontorFiyat = 0;
+                    double dKontorFiyat = 0;
 
                     int iAPT = 0;
 
@@ -1210,16 +1198,16 @@ namespace AlraLio
                     if (strUcret == "0.00") {
                         if (strTelefonNo.Substring(0, 2) == "00" && strTelefonNo.Substring(0, 4) != "0090") {
                             if (System.Convert.ToInt32(strDuration) > _YurtDisiMinimumUcret) {
-                                dYurtIciKontorFiyat = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Dışı Kontör Fiyatı", "0").Replace(".", ","));
+                                dKontorFiyat = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Dışı Kontör Fiyatı", "0").Replace(".", ","));
                                 iAPT = 0;
-                                strUcret = (dYurtIciKontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
+                                strUcret = (dKontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                             }
                         }
                         else {
                             if (System.Convert.ToInt32(strDuration) > _YurticiMinimumUcret) {
-                                dYurtIciKontorFiyat = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt İçi Kontör Fiyatı", "0").Replace(".", ","));
+                                dKontorFiyat = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt İçi Kontör Fiyatı", "0").Replace(".", ","));
                                 iAPT = 1;
-                                strUcret = (dYurtIciKontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
+                                strUcret = (dKontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
 
                             }
                         }
@@ -1273,7 +1261,7 @@ namespace AlraLio
                             JArray jsonFindPHF = JArray.Parse(sql);
                             int jsonFindPHFCount = jsonFindPHF.Count();
                             if (jsonFindPHF != null && jsonFindPHFCount > 0 && jsonFindPHF[0].Count() > 0) {
-                                strNameSurname = ((object)jsonFindPHF[0][0]["NAME"]).ToString();
+                                strNameSurname = jsonFindPHF[0][0]["NAME"].ToString();
                             }
 
 
@@ -1337,9 +1325,9 @@ namespace AlraLio
 
                     JObject joJson = Newtonsoft.Json.Linq.JObject.Parse(sql);
                     if (!((bool)joJson["Success"])) {
-                        AddLog(((object)joJson["Message"]).ToString());
+                        AddLog(joJson["Message"].ToString());
                         Thread.Sleep(1000);
-                        txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + ((object)joJson["Message"]).ToString() + " EXTENSION: " + strDahili.Trim() +
+                        txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + joJson["Message"].ToString() + " EXTENSION: " + strDahili.Trim() +
                                              " CALLERPHONE: " + strPhoneNumber.Trim() + " CALLTIME: " + dteTarih + " DURATION: " + strDurationString.Trim() + Environment.NewLine;
 
 
@@ -1428,16 +1416,14 @@ namespace AlraLio
 
                             if (strTelefonNo.Substring(0, 2) == "00" && strTelefonNo.Substring(0, 4) != "0090") {
                                 if (System.Convert.ToInt32(strDuration) > 10) {
-                                    var b = YDKontorFiyat;
                                     strApt = 0;
-                                    strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
+                                    strUcret = (YDKontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                                 }
                             }
                             else {
                                 if (System.Convert.ToInt32(strDuration) > 10) {
-                                    var b = YIKontorFiyat;
                                     strApt = 1;
-                                    strUcret = (b * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
+                                    strUcret = (YIKontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                                 }
                             }
 
@@ -1461,7 +1447,7 @@ namespace AlraLio
 
                             if (jsonFindPHFCount > 0) {
                                 if (jsonFindPHF[0].Count() > 0) {
-                                    _name = ((object)jsonFindPHF[0][0]["NAME"]).ToString();
+                                    _name = jsonFindPHF[0][0]["NAME"].ToString();
                                 }
                             }
 
@@ -1493,9 +1479,9 @@ namespace AlraLio
                             JObject joJsonInsert = Newtonsoft.Json.Linq.JObject.Parse(sql);
 
                             if (!((bool)joJsonInsert["Success"])) {
-                                AddLog(((object)joJsonInsert["Message"]).ToString());
+                                AddLog(joJsonInsert["Message"].ToString());
                                 Thread.Sleep(1000);
-                                txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + ((object)joJsonInsert["Message"]).ToString() + " EXTENSION: " + strDahili.Trim() + " CALLERPHONE: " + strPhoneNumber.Trim() + " CALLTIME: " + dteTarih + " DURATION: " + strDurationString.Trim() + Environment.NewLine;
+                                txtBilgiAkisi.Text = txtBilgiAkisi.Text + DateTime.Now.ToString() + "-->  Görüşme kaydı işlenemedi. Nedeni = " + joJsonInsert["Message"].ToString() + " EXTENSION: " + strDahili.Trim() + " CALLERPHONE: " + strPhoneNumber.Trim() + " CALLTIME: " + dteTarih + " DURATION: " + strDurationString.Trim() + Environment.NewLine;
 
 
                             }
