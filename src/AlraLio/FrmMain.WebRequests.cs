@@ -43,8 +43,7 @@ namespace AlraLio
 					8,
 					9
 				};
-				TextBox textBox3 = this.txtCInOutIslemleri;
-				textBox3.Text = textBox3.Text + DateTime.Now.ToString() + "-->CheckOut komutu gönderiliyor... " + Environment.NewLine;
+				this.txtCInOutIslemleri.Text += DateTime.Now.ToString() + "-->CheckOut komutu gönderiliyor... " + Environment.NewLine;
 				string response = this.post("{\r\n                \"Action\":\"Select\",\r\n                \"Object\":\"QA_HOTEL_INTERFACE_CHECKOUT\",\r\n                \"Select\":[\"ROOMNO\",\"GUESTNAME\",\"EXTENSION\",\"RESID\",\"RESID\",\"ROOMNO\"],\r\n                \"Where\": [{ \"Column\":\"TYPE\", \"Operator\":\"=\" , \"Value\": \"PHONE\" },{ \"Column\":\"HOTELID\", \"Operator\":\"=\" , \"Value\": \"" + this.HotelId.ToString() + "\" }],\r\n                \"Paging\":{\"Current\":1,\"ItemsPerPage\":9999},\r\n                \"TotalCount\": true,\r\n                \"LoginToken\":\"" + this.loginToken + "\"}", "", "");
 				if (response == "401" || response.Contains("not found") || response.Contains("LoginToken") || !response.StartsWith("{") || !response.EndsWith("}") || response == "LoginToken is invalid")
 				{
@@ -54,15 +53,14 @@ namespace AlraLio
 				JObject checkoutList = JObject.Parse(response);
 				if (Convert.ToInt32(checkoutList["TotalCount"].ToString()) == 0)
 				{
-					TextBox textBox1 = this.txtCInOutIslemleri;
-					textBox1.Text = textBox1.Text + DateTime.Now.ToString() + "--> CheckOut yapılacak kayıt bulunamadı." + Environment.NewLine;
+					this.txtCInOutIslemleri.Text += DateTime.Now.ToString() + "--> CheckOut yapılacak kayıt bulunamadı." + Environment.NewLine;
 				}
 				else
 				{
 					this.CheckOutGonderiliyor = true;
 					JArray queryResult = (JArray)checkoutList["ResultSets"][0];
 					List<HOTEL_INTERFACE_CHECKIN> CheckOutListesi = new List<HOTEL_INTERFACE_CHECKIN>();
-					int keyCount = queryResult.Count<JToken>();
+					int keyCount = queryResult.Count();
 					this.CheckOutKomutu = this.ReadExeIni(this.HotelId, "EASYPMS", "SANTRAL", "Cin Komutu", "A [ODANO] [MADI1][LNG]    [PSWD] 4     9.00      0");
 					this.CheckOutKomutu = "";
 					CheckOutListesi.Clear();
@@ -78,15 +76,15 @@ namespace AlraLio
 					int i = 0;
 					while (i <= keyCount - 1)
 					{
-						this.OdaNo = ((JValue)checkoutList["ResultSets"][0][i]["ROOMNO"]).ToString();
-						this.MisafirAdi = ((JValue)checkoutList["ResultSets"][0][i]["GUESTNAME"]).ToString();
-						this.DahiliNo = ((JValue)checkoutList["ResultSets"][0][i]["EXTENSION"]).ToString();
-						this.Kno = ((JValue)checkoutList["ResultSets"][0][i]["RESID"]).ToString();
+						this.OdaNo = checkoutList["ResultSets"][0][i]["ROOMNO"].ToString();
+						this.MisafirAdi = checkoutList["ResultSets"][0][i]["GUESTNAME"].ToString();
+						this.DahiliNo = checkoutList["ResultSets"][0][i]["EXTENSION"].ToString();
+						this.Kno = checkoutList["ResultSets"][0][i]["RESID"].ToString();
 						if (this.KarelSantralAktif == "1" || this.SerialPortAktif == "1")
 						{
 							this.CheckOutKomutu = "C [ODANO] 0 [MADI1]";
 							this.MisafirAdi = this.ConvertTRCharToENChar(this.MisafirAdi);
-							for (int j = 0; j < arr.Count<int>(); j++)
+							for (int j = 0; j < arr.Count(); j++)
 							{
 								if (this.MisafirAdi.Any((char x) => x.ToString() == arr[j].ToString()))
 								{
@@ -110,7 +108,6 @@ namespace AlraLio
 							}
 							this.CheckOutKomutu = this.CheckOutKomutu.Replace("[MADI1]", this.MisafirAdi);
 							this.CheckOutKomutu = this.CheckOutKomutu.Replace("[ODANO]", this.OdaNo);
-							this.CheckOutKomutu = this.CheckOutKomutu;
 							this.CheckOutKomutu = "\u0002" + this.CheckOutKomutu + this.KarelCheckSum(this.CheckOutKomutu) + "\u0003";
 							this.SendCmd = this.CheckOutKomutu;
 							this.SendText(client, this.SendCmd, null, null);
@@ -119,7 +116,7 @@ namespace AlraLio
 						else if (this.AlcatelSantralAktif == "1")
 						{
 							this.CheckOutKomutu = "D[ROOMNO]";
-							if (this.OdaNo.Length < 8 && this.OdaNo.Length < 8)
+							if (this.OdaNo.Length < 8)
 							{
 								while (this.OdaNo.Length < 8)
 								{
@@ -129,10 +126,8 @@ namespace AlraLio
 							this.CheckOutKomutu = this.CheckOutKomutu.Replace("[ROOMNO]", this.OdaNo);
 							string CRC = this.CRCBUL(this.CheckOutKomutu);
 							this.CheckOutKomutu = "\u0002" + this.CheckOutKomutu + CRC + "\u0003";
-							TextBox textBox2 = this.txtCInOutIslemleri;
-							textBox2.Text = textBox2.Text + DateTime.Now.ToString() + "-->CheckOut komutu gönderiliyor... " + Environment.NewLine;
-							textBox2 = this.txtCInOutIslemleri;
-							textBox2.Text = textBox2.Text + DateTime.Now.ToString() + "-->CheckOut Komutu: " + this.CheckOutKomutu + Environment.NewLine;
+							this.txtCInOutIslemleri.Text += DateTime.Now.ToString() + "-->CheckOut komutu gönderiliyor... " + Environment.NewLine;
+							this.txtCInOutIslemleri.Text += DateTime.Now.ToString() + "-->CheckOut Komutu: " + this.CheckOutKomutu + Environment.NewLine;
 							this.SendCmd = this.CheckOutKomutu;
 							this.SendText(client, this.SendCmd, null, null);
 							Thread.Sleep(2000);
@@ -142,8 +137,7 @@ namespace AlraLio
 							this.CheckOutKomutu = "GO | RN123 |";
 							this.CheckOutKomutu = this.CheckOutKomutu.Replace("123", this.OdaNo);
 						}
-						TextBox textBox = this.txtCInOutIslemleri;
-						textBox.Text = textBox.Text + DateTime.Now.ToString() + "--> CheckOut komutu: " + this.SendCmd + Environment.NewLine;
+						this.txtCInOutIslemleri.Text += DateTime.Now.ToString() + "--> CheckOut komutu: " + this.SendCmd + Environment.NewLine;
 						this.CheckOutGonderiliyor = true;
 						Thread.Sleep(Convert.ToInt32(this.CmdDelayTime));
 						if (client != null)
@@ -166,15 +160,13 @@ namespace AlraLio
 							ROOMNO = this.OdaNo,
 							TYPE = "PHONE"
 						});
-						textBox = this.txtCInOutIslemleri;
-						textBox.Text = textBox.Text + DateTime.Now.ToString() + "--> " + this.MisafirAdi + " kişisi checkout yapıldı. Oda no: " + this.OdaNo + Environment.NewLine;
+						this.txtCInOutIslemleri.Text += DateTime.Now.ToString() + "--> " + this.MisafirAdi + " kişisi checkout yapıldı. Oda no: " + this.OdaNo + Environment.NewLine;
 						i++;
 					}
-					TextBox textBox4 = this.txtCInOutIslemleri;
-					textBox4.Text = textBox4.Text + DateTime.Now.ToString() + "--> CheckOut komutu gönderildi. " + Environment.NewLine;
-					for (int i2 = 0; i2 <= CheckOutListesi.Count<HOTEL_INTERFACE_CHECKIN>() - 1; i2++)
+					this.txtCInOutIslemleri.Text += DateTime.Now.ToString() + "--> CheckOut komutu gönderildi. " + Environment.NewLine;
+					for (int i2 = 0; i2 <= CheckOutListesi.Count() - 1; i2++)
 					{
-						if (i2 == CheckOutListesi.Count<HOTEL_INTERFACE_CHECKIN>() - 1)
+						if (i2 == CheckOutListesi.Count() - 1)
 						{
 							ResIdList += CheckOutListesi[i2].RESID;
 						}
@@ -189,15 +181,15 @@ namespace AlraLio
 						checkoutList = JObject.Parse(resultBody);
 						string DeleteKeys = "";
 						queryResult = (JArray)checkoutList["ResultSets"][0];
-						for (i = 0; i <= queryResult.Count<JToken>() - 1; i++)
+						for (i = 0; i <= queryResult.Count() - 1; i++)
 						{
-							if (i == queryResult.Count<JToken>() - 1)
+							if (i == queryResult.Count() - 1)
 							{
-								DeleteKeys += ((JValue)checkoutList["ResultSets"][0][i]["ID"]).ToString();
+								DeleteKeys += checkoutList["ResultSets"][0][i]["ID"].ToString();
 							}
 							else
 							{
-								DeleteKeys = DeleteKeys + ((JValue)checkoutList["ResultSets"][0][i]["ID"]).ToString() + ",";
+								DeleteKeys = DeleteKeys + checkoutList["ResultSets"][0][i]["ID"].ToString() + ",";
 							}
 						}
 						List<string> list = new List<string>();
@@ -205,21 +197,11 @@ namespace AlraLio
 						JObject o = JObject.Parse(str);
 						if ((bool)o["Success"])
 						{
-							TextBox textBox5 = this.txtCInOutIslemleri;
-							textBox5.Text = textBox5.Text + DateTime.Now.ToString() + "--> CheckOut İşlemi Yapıldı." + Environment.NewLine;
+							this.txtCInOutIslemleri.Text += DateTime.Now.ToString() + "--> CheckOut İşlemi Yapıldı." + Environment.NewLine;
 						}
 						else
 						{
-							TextBox textBox1 = this.txtCInOutIslemleri;
-							TextBox textBox6 = textBox1;
-							textBox6.Text = string.Concat(new string[]
-							{
-								textBox1.Text,
-								DateTime.Now.ToString(),
-								"--> CheckOut Yapılamadı. Nededi: ",
-								o?.ToString(),
-								Environment.NewLine
-							});
+							this.txtCInOutIslemleri.Text += DateTime.Now.ToString() + "--> CheckOut Yapılamadı. Nededi: " + o?.ToString() + Environment.NewLine;
 						}
 						CheckOutListesi.Clear();
 						list.Clear();
@@ -230,8 +212,7 @@ namespace AlraLio
 			}
 			catch (Exception ex)
 			{
-				TextBox textBox = this.txtCInOutIslemleri;
-				textBox.Text = textBox.Text + DateTime.Now.ToString() + "--> Hata. Hata Kodu = " + ex.Message;
+				this.txtCInOutIslemleri.Text += DateTime.Now.ToString() + "--> Hata. Hata Kodu = " + ex.Message;
 				this.CheckOutGonderiliyor = false;
 			}
 		}
@@ -244,8 +225,7 @@ namespace AlraLio
 			{
 				CmdKapat = CmdKapat.Replace("123", OdaNo);
 				this.SendText(this.client, CmdKapat, null, null);
-				TextBox textBox2 = this.txtCInOutIslemleri;
-				textBox2.Text = textBox2.Text + DateTime.Now.ToString() + "-->" + OdaNo + " nolu odanın telefonu kapatıldı. " + Environment.NewLine;
+				this.txtCInOutIslemleri.Text += DateTime.Now.ToString() + "-->" + OdaNo + " nolu odanın telefonu kapatıldı. " + Environment.NewLine;
 			}
 		}
 		public void OdaTelefonAc(string OdaNo)
@@ -256,8 +236,7 @@ namespace AlraLio
 			{
 				CmdKapat = CmdKapat.Replace("123", OdaNo);
 				this.SendText(this.client, CmdKapat, null, null);
-				TextBox textBox2 = this.txtCInOutIslemleri;
-				textBox2.Text = textBox2.Text + DateTime.Now.ToString() + "-->" + OdaNo + " nolu odanın telefonu kapatıldı. " + Environment.NewLine;
+				this.txtCInOutIslemleri.Text += DateTime.Now.ToString() + "-->" + OdaNo + " nolu odanın telefonu kapatıldı. " + Environment.NewLine;
 			}
 		}
 		private void txtLogs_TextChanged(object sender, EventArgs e)
@@ -347,10 +326,7 @@ namespace AlraLio
 			};
 			request.Credentials = myCredentialCache;
 			request.PreAuthenticate = true;
-			request.Host = opUrl.Replace("https://", "").Replace("http://", "").Split(new char[]
-			{
-				'/'
-			})[0];
+			request.Host = opUrl.Replace("https://", "").Replace("http://", "").Split('/')[0];
 			request.MaximumAutomaticRedirections = int.MaxValue;
 			request.Method = "GET";
 			request.ContentType = "text/xml";
@@ -511,10 +487,7 @@ namespace AlraLio
 				};
 			}
 			HttpWebRequest request = WebRequest.Create(url == "" ? this.ENDPOINTURL : url) as HttpWebRequest;
-			request.Host = this.ENDPOINTURL.Replace("https://", "").Replace("http://", "").Split(new char[]
-			{
-				'/'
-			})[0];
+			request.Host = this.ENDPOINTURL.Replace("https://", "").Replace("http://", "").Split('/')[0];
 			request.AutomaticDecompression = DecompressionMethods.GZip;
 			request.AllowAutoRedirect = true;
 			request.MaximumAutomaticRedirections = int.MaxValue;
@@ -564,10 +537,7 @@ namespace AlraLio
 				ServicePointManager.DefaultConnectionLimit = 9999;
 			}
 			HttpWebRequest request = WebRequest.Create(ReqUrl) as HttpWebRequest;
-			request.Host = ReqUrl.Replace("https://", "").Replace("http://", "").Split(new char[]
-			{
-				'/'
-			})[0];
+			request.Host = ReqUrl.Replace("https://", "").Replace("http://", "").Split('/')[0];
 			request.PreAuthenticate = true;
 			request.AllowAutoRedirect = true;
 			request.MaximumAutomaticRedirections = int.MaxValue;
@@ -652,25 +622,18 @@ namespace AlraLio
 				server.Start();
 				while (true)
 				{
-					TextBox textBox = this.txtBilgiAkisi;
-					textBox.Text = textBox.Text + DateTime.Now.ToString() + "-->Server is listening on " + server.LocalEndpoint?.ToString() + Environment.NewLine;
-					textBox = this.txtBilgiAkisi;
-					textBox.Text = textBox.Text + DateTime.Now.ToString() + "-->Waiting for a connection..." + Environment.NewLine;
+					this.txtBilgiAkisi.Text += DateTime.Now.ToString() + "-->Server is listening on " + server.LocalEndpoint?.ToString() + Environment.NewLine;
+					this.txtBilgiAkisi.Text += DateTime.Now.ToString() + "-->Waiting for a connection..." + Environment.NewLine;
 					Socket s = server.AcceptSocket();
-					textBox = this.txtBilgiAkisi;
-					textBox.Text = textBox.Text + DateTime.Now.ToString() + "-->Connection accepted." + Environment.NewLine;
-					textBox = this.txtBilgiAkisi;
-					textBox.Text = textBox.Text + DateTime.Now.ToString() + "-->Reading data..." + Environment.NewLine;
-					textBox = this.txtBilgiAkisi;
-					textBox.Text = textBox.Text + DateTime.Now.ToString() + "-->Reading data..." + Environment.NewLine;
+					this.txtBilgiAkisi.Text += DateTime.Now.ToString() + "-->Connection accepted." + Environment.NewLine;
+					this.txtBilgiAkisi.Text += DateTime.Now.ToString() + "-->Reading data..." + Environment.NewLine;
+					this.txtBilgiAkisi.Text += DateTime.Now.ToString() + "-->Reading data..." + Environment.NewLine;
 					byte[] b = new byte[100];
 					int k = s.Receive(b);
-					textBox = this.txtBilgiAkisi;
-					textBox.Text = textBox.Text + DateTime.Now.ToString() + "-->Recieved data: " + Environment.NewLine;
+					this.txtBilgiAkisi.Text += DateTime.Now.ToString() + "-->Recieved data: " + Environment.NewLine;
 					for (int i = 0; i < k; i++)
 					{
-						textBox = this.txtBilgiAkisi;
-						textBox.Text = textBox.Text + DateTime.Now.ToString() + "-->Recieved data: " + Convert.ToChar(b[i]) + Environment.NewLine;
+						this.txtBilgiAkisi.Text += DateTime.Now.ToString() + "-->Recieved data: " + Convert.ToChar(b[i]) + Environment.NewLine;
 					}
 
 					s.Close();
@@ -678,8 +641,7 @@ namespace AlraLio
 			}
 			catch (Exception ex)
 			{
-				TextBox textBox = this.txtBilgiAkisi;
-				textBox.Text = textBox.Text + DateTime.Now.ToString() + "-->Error: " + ex.StackTrace + Environment.NewLine;
+				this.txtBilgiAkisi.Text += DateTime.Now.ToString() + "-->Error: " + ex.StackTrace + Environment.NewLine;
 			}
 		}
 	}
