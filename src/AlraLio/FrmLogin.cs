@@ -5,11 +5,11 @@ namespace AlraLio
 {
     public partial class FrmLogin : Form
     {
-        public bool t = false;
+        public bool ok = false;
         public string Tenant = "";
         public string user = "";
         public string password = "";
-        public string _EnPointUrl = "";
+        public string EndPointUrl = "";
         public string conText = "";
 
         private Label lblTenant;
@@ -33,14 +33,14 @@ namespace AlraLio
             Tenant = txtTenant.Text.Trim();
             user = txtUser.Text.Trim();
             password = txtPassword.Text;
-            _EnPointUrl = txtEndPointUrl.Text.Trim();
-            t = true;
+            EndPointUrl = txtEndPointUrl.Text.Trim();
+            ok = true;
             Close();
         }
 
         private void btnCancel_Click(object sender, EventArgs e)
         {
-            t = false;
+            ok = false;
             Close();
         }
 

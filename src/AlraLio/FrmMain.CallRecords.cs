@@ -463,7 +463,7 @@ namespace AlraLio
                     return;
                 }
 
-                if (TelesisSantralAkktif == "1") {
+                if (TelesisSantralAktif == "1") {
                     string[] str2 = val.Split(';');
 
                     strDahili = str2[0] ?? "";

@@ -394,11 +394,11 @@ namespace AlraLio
                             messageA.AppendChild(xmlAcIptv.CreateElement("pms_id")).InnerText = Kno;
                             messageA.AppendChild(xmlAcIptv.CreateElement("language")).InnerText = "EN";
 
-                            var  sendingAlcaatelIptv = "";
-                            sendingAlcaatelIptv = xmlAcIptv.OuterXml;
-                            SendText(client, sendingAlcaatelIptv);
+                            var  alcadIptvMessage = "";
+                            alcadIptvMessage = xmlAcIptv.OuterXml;
+                            SendText(client, alcadIptvMessage);
 
-                            AddLog(sendingAlcaatelIptv);
+                            AddLog(alcadIptvMessage);
                         }
 
                         CheckInList.Add(new HOTEL_INTERFACE_CHECKIN()
@@ -573,9 +573,9 @@ namespace AlraLio
                 {
                     if (_control)
                     {
-                        Smg.TcpClientConnet2();
-                        Task taks = new Task(() => { Smg.ClientOnRead2(); });
-                        taks.Start();
+                        Smg.TcpClientConnectCdr();
+                        Task task = new Task(() => { Smg.ClientOnReadCdr(); });
+                        task.Start();
                         _control = false;
                     }
                     Smg.SendControl();
@@ -599,7 +599,7 @@ namespace AlraLio
         }
 
 
-        public string SendText2(TcpClient client = null, byte[] message = null, byte[] buffer = null,
+        public string SendTextAndRead(TcpClient client = null, byte[] message = null, byte[] buffer = null,
             SerialPort serialPort = null)
         {
             try

@@ -31,10 +31,10 @@ namespace AlraLio
             try
             {
                 string cmdWakeUp = "";
-                string dateNow = "";
-                string mesaj = "";
-                string timeNow = "";
-                string resid = "";
+                string date = "";
+                string wakeUpTime = "";
+                string time = "";
+                string roomNo = "";
 
                 int TotalCount = Convert.ToInt32(obj["TotalCount"]);
                 if (TotalCount != 0)
@@ -58,21 +58,21 @@ namespace AlraLio
                     cmdWakeUp = "P[ROOMNO]W  P [DATE][TIME]     [WAKEUPTIME] ";
                     if (KarelSantralAktif == "1")
                         cmdWakeUp = "G [ROOMNO] [DATE] [TIME] [WAKEUPTIME]";
-                    resid = obj["ResultSets"][0][i]["ROOMNO"].ToString();
+                    roomNo = obj["ResultSets"][0][i]["ROOMNO"].ToString();
                     DateTime tarih = DateTime.Parse(obj["ResultSets"][0][i]["WAKEUPDATE"].ToString());
                     string WAKEUPDATE = obj["ResultSets"][0][i]["WAKEUPDATE"].ToString();
-                    dateNow = tarih.ToString("dd/MM/yy", CultureInfo.InvariantCulture);
-                    timeNow = WAKEUPDATE.Substring(11, 5);
-                    mesaj = WAKEUPDATE.Substring(11, 5);
-                    timeNow = timeNow.Replace(":", "");
-                    mesaj = mesaj.Replace(":", "");
-                    cmdWakeUp = cmdWakeUp.Replace("[ROOMNO]", resid);
-                    cmdWakeUp = cmdWakeUp.Replace("[DATE]", dateNow);
-                    cmdWakeUp = cmdWakeUp.Replace("[TIME]", timeNow);
-                    cmdWakeUp = cmdWakeUp.Replace("[WAKEUPTIME]", mesaj);
+                    date = tarih.ToString("dd/MM/yy", CultureInfo.InvariantCulture);
+                    time = WAKEUPDATE.Substring(11, 5);
+                    wakeUpTime = WAKEUPDATE.Substring(11, 5);
+                    time = time.Replace(":", "");
+                    wakeUpTime = wakeUpTime.Replace(":", "");
+                    cmdWakeUp = cmdWakeUp.Replace("[ROOMNO]", roomNo);
+                    cmdWakeUp = cmdWakeUp.Replace("[DATE]", date);
+                    cmdWakeUp = cmdWakeUp.Replace("[TIME]", time);
+                    cmdWakeUp = cmdWakeUp.Replace("[WAKEUPTIME]", wakeUpTime);
                     cmdWakeUp = '\u0002' + cmdWakeUp + CRCBUL(cmdWakeUp) + '\u0003';
                     txtBilgiAkisi.Text += DateTime.Now.ToString() + "--> WakeUp komutu: " + cmdWakeUp + Environment.NewLine;
-                    SendText(client, "H[GPIN] [ODANO]".Replace("[GPIN]", resid).Replace("[ODANO]", resid));
+                    SendText(client, "H[GPIN] [ODANO]".Replace("[GPIN]", roomNo).Replace("[ODANO]", roomNo));
                     Thread.Sleep(2000);
                     SendText(client, cmdWakeUp);
                     txtBilgiAkisi.Text += DateTime.Now.ToString() + "--> WakeUp komutu gönderildi. " + cmdWakeUp + Environment.NewLine;
@@ -91,7 +91,7 @@ namespace AlraLio
                     {
                         txtBilgiAkisi.Text += DateTime.Now.ToString() + "--> " + obj["ResultSets"][0][i]["ID"].ToString() + " Nolu WakeUp id güncellendi." + Environment.NewLine;
                     }
-                    txtBilgiAkisi.Text += DateTime.Now.ToString() + "--> WakeUp gönderildi Oda No: " + obj["ResultSets"][0][i]["ROOMNO"].ToString() + " Date: " + dateNow + "WakeUpTime: " + mesaj + " RESID: " + obj["ResultSets"][0][i]["RESID"].ToString() + Environment.NewLine;
+                    txtBilgiAkisi.Text += DateTime.Now.ToString() + "--> WakeUp gönderildi Oda No: " + obj["ResultSets"][0][i]["ROOMNO"].ToString() + " Date: " + date + "WakeUpTime: " + wakeUpTime + " RESID: " + obj["ResultSets"][0][i]["RESID"].ToString() + Environment.NewLine;
                 }
                 #endregion
 
@@ -132,7 +132,7 @@ namespace AlraLio
                 string odaNo = "";
                 string odaDurumu;
                 string odaDurumuId = "1";
-                string ROOMIDICINSORGU = "";
+                string roomId = "";
                 string postResultStrUpdate = "";
                 string odaDurumKontrol = "";
                 odaDurumKontrol = JsonReadFile(centralFieldPath, "Room Status Kodu");
@@ -193,21 +193,21 @@ namespace AlraLio
 
                         JToken TotalCount = objGetDataRoomId["TotalCount"];
                         if (Convert.ToInt32(TotalCount) == 0) continue;
-                        ROOMIDICINSORGU = objGetDataRoomId["ResultSets"][0][0]["ID"].ToString();
+                        roomId = objGetDataRoomId["ResultSets"][0][0]["ID"].ToString();
                         string postDataRoomStatus = post("{\r\n" +
                             "                \"Action\":\"Update\",\r\n" +
                             "                \"Object\":\"HOTEL_ROOM\",\r\n" +
-                            "                \"Row\":{\"ID\":\"" + ROOMIDICINSORGU + "\" ,\"HOTELID\": \"" + HotelId.ToString() + "\",\"ROOMSTATEID\": \"" + odaDurumuId + "\" },\r\n" +
+                            "                \"Row\":{\"ID\":\"" + roomId + "\" ,\"HOTELID\": \"" + HotelId.ToString() + "\",\"ROOMSTATEID\": \"" + odaDurumuId + "\" },\r\n" +
                             "                \"LoginToken\":\"" + loginToken + "\"}");
 
                         JObject objPostUpdateResultSetsRoomSetStatus = JObject.Parse(postDataRoomStatus);
                         if (!(bool)objPostUpdateResultSetsRoomSetStatus["Success"])
                         {
-                            txtBilgiAkisi.Text += DateTime.Now.ToString() + "--> " + ROOMIDICINSORGU.ToString() + " Nolu room id güncellenemedi." + Environment.NewLine;
+                            txtBilgiAkisi.Text += DateTime.Now.ToString() + "--> " + roomId.ToString() + " Nolu room id güncellenemedi." + Environment.NewLine;
                         }
                         else
                         {
-                            txtBilgiAkisi.Text += DateTime.Now.ToString() + "--> " + ROOMIDICINSORGU.ToString() + " Nolu room id güncellendi." + Environment.NewLine;
+                            txtBilgiAkisi.Text += DateTime.Now.ToString() + "--> " + roomId.ToString() + " Nolu room id güncellendi." + Environment.NewLine;
                         }
 
                     }

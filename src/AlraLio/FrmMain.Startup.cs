@@ -21,14 +21,14 @@ namespace AlraLio
         #region Methods
         private void Form1_Shown(object sender, EventArgs e)
         {
-            string File = @"\CentralFields.json";
-            OdaNoUzunluk = JsonReadFile(File, "Oda Numarası Uzunluk") ?? "4";
+            string centralFieldsPath = @"\CentralFields.json";
+            OdaNoUzunluk = JsonReadFile(centralFieldsPath, "Oda Numarası Uzunluk") ?? "4";
             try
             {
                 if (GrandStreamAktif == "1")
                 {
-                    Task _taskSendMqtt = new Task(() => { SendCommand(client); });
-                    _taskSendMqtt.Start();
+                    Task taskSendCommand = new Task(() => { SendCommand(client); });
+                    taskSendCommand.Start();
                 }
                 KarelFiasAktif = ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Karel Fias Aktif", "0");
 
@@ -48,7 +48,7 @@ namespace AlraLio
 
                 AlcatelSantralAktif = ReadExeIni(HotelId, "EASYPMS", "SANTRAL", "ALCATEL Santral TCP/IP Aktif", "0");
                 NecSantralAktif = ReadExeIni(HotelId, "EASYPMS", "SANTRAL", "NEC Santral TCP/ IP Aktif", "0");
-                TelesisSantralAkktif = ReadExeIni(HotelId, "EASYPMS", "SANTRAL", "Telesis Santral Aktif", "0");
+                TelesisSantralAktif = ReadExeIni(HotelId, "EASYPMS", "SANTRAL", "Telesis Santral Aktif", "0");
                 PanasonicSantralAktif = ReadExeIni(HotelId, "EASYPMS", "SANTRAL", "Panasonic Santral Aktif", "0");
                 SamsungYeniAktif = ReadExeIni(HotelId, "EASYPMS", "SANTRAL", "Samsung Santral Aktif", "0");
 
@@ -228,7 +228,7 @@ namespace AlraLio
                     taskcreate.Start();
                     return;
                 }
-                if (TelesisSantralAkktif == "1")
+                if (TelesisSantralAktif == "1")
                 {
                     try
                     {
@@ -362,15 +362,15 @@ namespace AlraLio
                         Smg.WriteLog = txtBilgiAkisi;
                         Smg.ClientServerIp = SamsungServerIp;
                         Smg.ClientServerPort = SamsungServerPort;
-                        Smg.ClientServerIp2 = SamsungServerIp;
-                        Smg.ClientServerPort2 = "10306";
+                        Smg.CdrServerIp = SamsungServerIp;
+                        Smg.CdrServerPort = "10306";
                         Smg.loginToken = loginToken;
                         Smg.Post = body => post(body);
                         //SANTRAL
                         Smg.SantralUserName = ReadExeIni(HotelId, "EASYMPS", "SANTRAL", "Samsung Server UserName", "ELKT");
                         Smg.SantralPassword = ReadExeIni(HotelId, "EASYMPS", "SANTRAL", "Samsung Server Password", "ELKT");
                         AddLog("SantralUserName: " + Smg.SantralUserName, txtBilgiAkisi);
-                        Smg.TcpClientConnet();
+                        Smg.TcpClientConnect();
                         Task task = new Task(() => Smg.ClientOnRead());
                         task.Start();
                         Task tt = new Task(() => { SendCommand(client, SP); });

@@ -27,9 +27,9 @@ namespace AlraLio
         {
             string rd = post("{\r\n                     \"Action\":\"Select\",\r\n                     \"Object\":\"QA_HOTEL_WAKEUPCALL\",\r\n                     \"Select\":[\"ID\",\"ROOMNO\",\"WAKEUPDATE\",\"WAKEUPTIME\",\"RESID\",\"STATUS\"],\r\n                     \"Where\": [{ \"Column\":\"STATUS\", \"Operator\":\"IN\" , \"Value\": [2,999] },{ \"Column\":\"HOTELID\", \"Operator\":\"=\" , \"Value\": \"" + HotelId.ToString() + "\" },{ \"Column\":\"WAKEUPDATE\", \"Operator\":\"=\" , \"Value\": \"" + DateTime.Now.ToString("yyyy-MM-dd") + "\" }],\r\n                     \"Paging\":{\"Current\":1,\"ItemsPerPage\":9999},\r\n                     \"TotalCount\": true,\r\n                     \"LoginToken\":\"" + loginToken + "\"}", "", "");
 
-            bool a = rd == "401" || rd.Contains("not found") || rd.Contains("LoginToken") || !(rd.StartsWith("{") && rd.EndsWith("}")) || rd == "LoginToken is invalid";
+            bool isLoginTokenFail = rd == "401" || rd.Contains("not found") || rd.Contains("LoginToken") || !(rd.StartsWith("{") && rd.EndsWith("}")) || rd == "LoginToken is invalid";
 
-            if (a)
+            if (isLoginTokenFail)
             {
                 login(HotelId, _User, _Password, null);
 
@@ -162,9 +162,9 @@ namespace AlraLio
                     {
                         var json = sr.ReadToEnd();
                         var jsonObj = (JObject)JsonConvert.DeserializeObject(json);
-                        var _sihr_no = jsonObj[KEYSTR].Value<string>();
+                        var value = jsonObj[KEYSTR].Value<string>();
 
-                        return _sihr_no;
+                        return value;
                     }
                 }
                 else
@@ -210,8 +210,8 @@ namespace AlraLio
                 AddLog("GET SP_READHOTELCONFIG " + KEYSTR, null);
                 string bdy = post("{\r\n                \"Action\":\"Execute\",\r\n                \"Object\":\"SP_READHOTELCONFIG\",                                                                                                                      \r\n                \"Parameters\": { \"HOTELID\": \"" + HOTELID + "\", \"PROGNAME\": \"" + PROGNAME + "\",  \"SECTIONSTR\": \"" + SECTIONSTR + "\", \"KEYSTR\": \"" + KEYSTR + "\",  \"DEFAULTVALUE\": \"" + DEFAULTVALUE + "\",   \"SELECT\": \"1\" }, \r\n                \"Paging\":{\"Current\":1,\"ItemsPerPage\":10},\r\n                \"LoginToken\":\"" + loginToken + "\"}", "", "");
 
-                bool aa = bdy == "401" || bdy.Contains("not found") || bdy.Contains("LoginToken") || !(bdy.StartsWith("[") && bdy.EndsWith("]")) || bdy.Contains("LoginToken is invalid");
-                if (aa)
+                bool isLoginTokenFail = bdy == "401" || bdy.Contains("not found") || bdy.Contains("LoginToken") || !(bdy.StartsWith("[") && bdy.EndsWith("]")) || bdy.Contains("LoginToken is invalid");
+                if (isLoginTokenFail)
                 {
                     login(HotelId, _User, _Password, null);
                     txtBilgiAkisi.Text += DateTime.Now.ToString() + "--> Login olunuyor..." + bdy + Environment.NewLine;
@@ -265,8 +265,8 @@ namespace AlraLio
                 AddLog("request: " + reqBody, this.txtLogs);
                 AddLog("response: " + bdy, this.txtLogs);
 
-                bool a = bdy == "401" || bdy.Contains("not found") || bdy.Contains("LoginToken") || !(bdy.StartsWith("[") && bdy.EndsWith("]")) || bdy.Contains("LoginToken is invalid");
-                if (a)
+                bool isLoginTokenFail = bdy == "401" || bdy.Contains("not found") || bdy.Contains("LoginToken") || !(bdy.StartsWith("[") && bdy.EndsWith("]")) || bdy.Contains("LoginToken is invalid");
+                if (isLoginTokenFail)
                 {
                     if (!login(HotelId, _User, _Password, null))
                     {

@@ -372,7 +372,7 @@ namespace AlraLio
 		public async void executeUrl3() {
 		}
 
-		public async Task exeCuteUrl(string url)
+		public async Task executeUrl(string url)
 		{
 			AddLog("exeCuteUrl", txtBilgiAkisi);
 			NetworkCredential credentials = new NetworkCredential("cdrapi", ReadExeIni(HotelId, "EASYPMS", "SANTRAL", "GrandStream Api Password", ""), url);
@@ -612,7 +612,7 @@ namespace AlraLio
 			string respo = this.post("{\r\n                \"Action\":\"Select\",\r\n                \"Object\":\"HOTEL_DEPARTMENT\",\r\n                \"Where\": [{ \"Column\":\"DEPTTYPE\", \"Operator\":\"=\" , \"Value\": 2 }],\r\n                \"Paging\":{\"Current\":1,\"ItemsPerPage\":9999},\r\n                \"LoginToken\":\"" + loginToken + "\"}", "", "");
 			return null;
 		}
-		public void ClientOnRead2(string ip, int port)
+		public void ListenerOnRead(string ip, int port)
 		{
 			try
 			{

@@ -75,7 +75,7 @@ namespace AlraLio
         string PlayRoomPort = "";
         string PlayRoomUrl = "";
 
-        string TelesisSantralAkktif = "";
+        string TelesisSantralAktif = "";
         string PanasonicSantralAktif = "";
         string TelesisMdbFile = "";
         string MdbConnectionText = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=C:\\XymphonyClients_2.16\\Xtools.mdb;Persist Security Info=True";
@@ -136,7 +136,7 @@ namespace AlraLio
         private string logPath = Environment.CurrentDirectory + "\\Log.txt";
 
         private Task _task;
-        private NetworkStream TcpListineerstream;
+        private NetworkStream TcpListenerStream;
         private string _SendCmd;
         private string ElkDosya;
         private string TempDosya;
@@ -442,7 +442,7 @@ namespace AlraLio
                 if (Smg != null)
                 {
                     Smg.Client.Close();
-                    Smg.TcpClientConnet();
+                    Smg.TcpClientConnect();
                 }
             }
         }
@@ -735,22 +735,22 @@ namespace AlraLio
             try
             {
                 Hide();
-                FrmLogin cls = new FrmLogin();
+                FrmLogin frmLogin = new FrmLogin();
 
-                cls.ShowDialog();
+                frmLogin.ShowDialog();
 
-                if (cls.t)
+                if (frmLogin.ok)
                 {
-                    if (!string.IsNullOrEmpty(cls._EnPointUrl))
+                    if (!string.IsNullOrEmpty(frmLogin.EndPointUrl))
                     {
-                        ENDPOINTURL = cls._EnPointUrl;
+                        ENDPOINTURL = frmLogin.EndPointUrl;
                     }
-                    login(cls.Tenant, cls.user, cls.password);
+                    login(frmLogin.Tenant, frmLogin.user, frmLogin.password);
 
-                    HotelId = cls.Tenant;
-                    _User = cls.user;
-                    _Password = cls.password;
-                    _ConText = cls.conText;
+                    HotelId = frmLogin.Tenant;
+                    _User = frmLogin.user;
+                    _Password = frmLogin.password;
+                    _ConText = frmLogin.conText;
 
                     string jsonResult = "";
                     try
@@ -808,7 +808,7 @@ namespace AlraLio
 
         }
 
-        public void SanalTestTCp()
+        public void SanalTestTcp()
         {
             SantralServerIpAdres = "192.168.2.236";
             SantralServerPort = "5001";

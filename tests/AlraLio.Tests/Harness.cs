@@ -235,7 +235,7 @@ namespace AlraLio.Tests
         {
             foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToList())
             {
-                if (f is FrmLogin && f.Visible && !f.Get<bool>("t"))
+                if (f is FrmLogin && f.Visible && !f.Get<bool>("ok"))
                 {
                     f.Get<TextBox>("txtTenant").Text = "1001";
                     f.Get<TextBox>("txtUser").Text = "admin";
@@ -268,7 +268,7 @@ namespace AlraLio.Tests
             Form.Get<TcpClient>("client")?.Close();
             var samsung = Form.Get<AlraLio.Models.Samsung>("Smg");
             samsung?.Client?.Close();
-            samsung?.Client2?.Close();
+            samsung?.CdrClient?.Close();
             Thread.Sleep(500);
         }
 

@@ -10,19 +10,19 @@ namespace AlraLio.Models
 {
     // Samsung santrali bağlantısı. Her çerçeve STX <gövde> ETX, ASCII:
     //  PMS hattı (ClientServerIp:ClientServerPort)
-    //    -> LOGIN|<kullanıcı>|<şifre>           santrale giriş (TcpClientConnet)
+    //    -> LOGIN|<kullanıcı>|<şifre>           santrale giriş (TcpClientConnect)
     //    -> ALIVE                               bağlantı kontrolü (SendControl)
     //    -> CIN|<oda>|<dahili>|<misafir adı>    check-in (SendCin)
     //    -> COUT|<oda>|<dahili>                 check-out (SendCout)
     //    <- santralin cevabı loglanır (ClientOnRead)
-    //  Görüşme kaydı hattı (ClientServerIp2:ClientServerPort2)
+    //  Görüşme kaydı hattı (CdrServerIp:CdrServerPort)
     //    -> CDR                                 bekleyen görüşme kayıtlarını ister (SendCdr)
-    //    <- CDR|<dahili>|<numara>|<yyyy-MM-dd HH:mm:ss>|<süre sn> CR LF, her görüşme bir çerçeve (ClientOnRead2)
+    //    <- CDR|<dahili>|<numara>|<yyyy-MM-dd HH:mm:ss>|<süre sn> CR LF, her görüşme bir çerçeve (ClientOnReadCdr)
     public class Samsung
     {
         public TcpClient _SamsungClient { get; set; }
         public TcpClient Client { get; set; }
-        public TcpClient Client2 { get; set; }
+        public TcpClient CdrClient { get; set; }
         public TextBox txt { get; set; }
         public TextBox txt2 { get; set; }
         public TextBox WriteLog { get; set; }
@@ -35,8 +35,8 @@ namespace AlraLio.Models
         public double YurtIciKontorFiyati { get; set; }
         public string ClientServerIp { get; set; }
         public string ClientServerPort { get; set; }
-        public string ClientServerIp2 { get; set; }
-        public string ClientServerPort2 { get; set; }
+        public string CdrServerIp { get; set; }
+        public string CdrServerPort { get; set; }
         public string SantralUserName { get; set; }
         public string SantralPassword { get; set; }
         // FrmMain'in post() metodu: PMS'e istek gönderir, cevabı döner
@@ -54,7 +54,7 @@ namespace AlraLio.Models
             Log("Samsung Request: " + body);
         }
 
-        public void TcpClientConnet()
+        public void TcpClientConnect()
         {
             TcpClient old = Client;
             old?.Close();
@@ -65,11 +65,11 @@ namespace AlraLio.Models
             Send(Client, "LOGIN|" + SantralUserName + "|" + SantralPassword);
         }
 
-        public void TcpClientConnet2()
+        public void TcpClientConnectCdr()
         {
-            Client2 = new TcpClient();
-            Client2.Connect(ClientServerIp2, Convert.ToInt32(ClientServerPort2));
-            Log("Samsung görüşme kaydı hattına bağlanıldı. IP: " + ClientServerIp2 + " Port: " + ClientServerPort2);
+            CdrClient = new TcpClient();
+            CdrClient.Connect(CdrServerIp, Convert.ToInt32(CdrServerPort));
+            Log("Samsung görüşme kaydı hattına bağlanıldı. IP: " + CdrServerIp + " Port: " + CdrServerPort);
         }
 
         public void ClientOnRead()
@@ -77,9 +77,9 @@ namespace AlraLio.Models
             ReadFrames(Client, frame => Log("Samsung Response: " + frame));
         }
 
-        public void ClientOnRead2()
+        public void ClientOnReadCdr()
         {
-            ReadFrames(Client2, frame =>
+            ReadFrames(CdrClient, frame =>
             {
                 if (frame.StartsWith("CDR|"))
                     CallLog(frame.Split('|'));
@@ -151,7 +151,7 @@ namespace AlraLio.Models
 
         public void SendCdr()
         {
-            Send(Client2, "CDR");
+            Send(CdrClient, "CDR");
         }
 
         public void SendCin(JObject job, int i)
