@@ -80,7 +80,7 @@ namespace AlraLio
                     string POSTWakeup = post("{\r\n" +
                         "                        \"Action\":\"Update\",\r\n" +
                         "                        \"Object\":\"HOTEL_WAKEUPCALL\",\r\n" +
-                        "                        \"Row\":{\"ID\":\"" + obj["ResultSets"][0][i]["ID"].ToString() + "\" ,\"HOTELID\": \"" + HotelId.ToString() + "\",\"STATUS\": \"" + 1.ToString() + "\" },\r\n" +
+                        "                        \"Row\":{\"ID\":\"" + obj["ResultSets"][0][i]["ID"].ToString() + "\" ,\"HOTELID\": \"" + HotelId.ToString() + "\",\"STATUS\": \"1\" },\r\n" +
                         "                        \"LoginToken\":\"" + loginToken + "\"}");
                     JObject objPostUpdateResultWakeUp = JObject.Parse(POSTWakeup);
                     if (!(bool)objPostUpdateResultWakeUp["Success"])
@@ -203,11 +203,11 @@ namespace AlraLio
                         JObject objPostUpdateResultSetsRoomSetStatus = JObject.Parse(postDataRoomStatus);
                         if (!(bool)objPostUpdateResultSetsRoomSetStatus["Success"])
                         {
-                            txtBilgiAkisi.Text += DateTime.Now.ToString() + "--> " + roomId.ToString() + " Nolu room id güncellenemedi." + Environment.NewLine;
+                            txtBilgiAkisi.Text += DateTime.Now.ToString() + "--> " + roomId + " Nolu room id güncellenemedi." + Environment.NewLine;
                         }
                         else
                         {
-                            txtBilgiAkisi.Text += DateTime.Now.ToString() + "--> " + roomId.ToString() + " Nolu room id güncellendi." + Environment.NewLine;
+                            txtBilgiAkisi.Text += DateTime.Now.ToString() + "--> " + roomId + " Nolu room id güncellendi." + Environment.NewLine;
                         }
 
                     }

@@ -50,7 +50,7 @@ namespace AlraLio
                 CheckInGonderiliyor = true;
                 JArray jAr = (JArray)jsonObj["ResultSets"][0];
 
-                int c = jAr.Count<JToken>();
+                int c = jAr.Count();
                 string dt = "";
 
                 try
@@ -105,7 +105,7 @@ namespace AlraLio
                                 continue;
                             try
                             {
-                                var resultbody = post("{\r\n                            \"Action\":\"Update\",\r\n                            \"Object\":\"HOTEL_WAKEUPCALL\",\r\n                            \"Row\":{\"ID\":\"" + jsonObj["ResultSets"][0][x]["ID"].ToString() + "\" ,\"HOTELID\": \"" + HotelId.ToString() + "\",\"STATUS\": \"" + 0.ToString() + "\" },\r\n                            \"LoginToken\":\"" + loginToken + "\"}", "", "");
+                                var resultbody = post("{\r\n                            \"Action\":\"Update\",\r\n                            \"Object\":\"HOTEL_WAKEUPCALL\",\r\n                            \"Row\":{\"ID\":\"" + jsonObj["ResultSets"][0][x]["ID"].ToString() + "\" ,\"HOTELID\": \"" + HotelId.ToString() + "\",\"STATUS\": \"0\" },\r\n                            \"LoginToken\":\"" + loginToken + "\"}", "", "");
 
                                 JObject responseJsonObj = JObject.Parse(resultbody);
 
@@ -223,7 +223,7 @@ namespace AlraLio
 
                 JArray jAr = JArray.Parse(bdy);
 
-                if (jAr != null && jAr.Count<JToken>() > 0 && jAr[0].Count<JToken>() > 0)
+                if (jAr != null && jAr.Count() > 0 && jAr[0].Count() > 0)
                 {
                     if (jAr[0][0]["CURRENTVALUE"] + "" == "")
                     {

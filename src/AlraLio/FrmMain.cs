@@ -210,7 +210,6 @@ namespace AlraLio
 
         public string CRCBUL(string S)
         {
-            int Len = S.Length;
             int Toplam = 0;
             for (int i = 0; i <= S.Length - 1; ++i)
             {
@@ -223,7 +222,6 @@ namespace AlraLio
 
         public byte CRCBUL2(string S)
         {
-            int Len = S.Length;
             int Toplam = 0;
             for (int i = 0; i <= S.Length - 1; ++i)
             {
@@ -251,7 +249,6 @@ namespace AlraLio
         {
             int i = 0;
             byte Toplam = 0;
-            string strRetVal = "";
             for (i = 0; i <= buf.Length - 1; ++i)
             {
                 Toplam = (byte)(Toplam + Convert.ToByte(buf[i]));
@@ -600,8 +597,7 @@ namespace AlraLio
             catch (Exception e)
             {
                 AddLog("ClienOnRead Error:" + e.Message, txtBilgiAkisi);
-                var res = false;
-                res = TcpReconnect(client);
+                var res = TcpReconnect(client);
 
                 AddLog("IsConnected: " + res.ToString(), txtBilgiAkisi);
                 int timeout = 0;
