@@ -571,12 +571,12 @@ namespace AlraLio
                 }
                 else if (SamsungYeniAktif.Trim() == "1" && ControlCommandActive == "1")
                 {
-                    if (_control)
+                    if (_startSamsungCdr)
                     {
                         Smg.TcpClientConnectCdr();
                         Task task = new Task(() => { Smg.ClientOnReadCdr(); });
                         task.Start();
-                        _control = false;
+                        _startSamsungCdr = false;
                     }
                     Smg.SendControl();
                     Smg.SendCdr();

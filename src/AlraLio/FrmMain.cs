@@ -144,7 +144,7 @@ namespace AlraLio
         private List<string> SL;
         private int i;
         private FileStream F;
-        private bool _control = true;
+        private bool _startSamsungCdr = true;
         #endregion
 
         #region Form kontrolleri

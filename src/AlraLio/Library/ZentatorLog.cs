@@ -34,7 +34,7 @@ namespace AlraLio.Library
                 {
                     Directory.CreateDirectory(folderPath);
                 }
-                // 현재 서버 시간 기준으로 파일 이름 생성 (년월일시_로그)
+                // Dosya adı şimdiki saatten: yılaygün_saat_kutu.txt
                 string fileName = $"{serverTime:yyyyMMdd_HH00}_{txtBoxName}.txt";
                 string logFilePath = Path.Combine(folderPath, fileName);
 
