@@ -1188,23 +1188,23 @@ namespace AlraLio
 
                     int iAPT = 0;
 
-                    int _YurticiMinimumUcret = 20;
-                    int _YurtDisiMinimumUcret = 20;
+                    int _YurticiMinimumSure = 20;
+                    int _YurtDisiMinimumSure = 20;
 
-                    _YurticiMinimumUcret = Convert.ToInt32(ReadExeIni(hotelid.ToString(),"EASYPMS","SANTRAL","Yurt Ici Kontor Ucretlendirme Suresi","20")); 
-                    _YurtDisiMinimumUcret = Convert.ToInt32(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Disi Kontor Ucretlendirme Suresi", "20")); 
+                    _YurticiMinimumSure = Convert.ToInt32(ReadExeIni(hotelid.ToString(),"EASYPMS","SANTRAL","Yurt Ici Kontor Ucretlendirme Suresi","20")); 
+                    _YurtDisiMinimumSure = Convert.ToInt32(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Disi Kontor Ucretlendirme Suresi", "20")); 
 
                     
                     if (strUcret == "0.00") {
                         if (strTelefonNo.Substring(0, 2) == "00" && strTelefonNo.Substring(0, 4) != "0090") {
-                            if (System.Convert.ToInt32(strDuration) > _YurtDisiMinimumUcret) {
+                            if (System.Convert.ToInt32(strDuration) > _YurtDisiMinimumSure) {
                                 dKontorFiyat = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt Dışı Kontör Fiyatı", "0").Replace(".", ","));
                                 iAPT = 0;
                                 strUcret = (dKontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                             }
                         }
                         else {
-                            if (System.Convert.ToInt32(strDuration) > _YurticiMinimumUcret) {
+                            if (System.Convert.ToInt32(strDuration) > _YurticiMinimumSure) {
                                 dKontorFiyat = System.Convert.ToDouble(ReadExeIni(hotelid.ToString(), "EASYPMS", "SANTRAL", "Yurt İçi Kontör Fiyatı", "0").Replace(".", ","));
                                 iAPT = 1;
                                 strUcret = (dKontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
@@ -1412,17 +1412,17 @@ namespace AlraLio
                             strDate = strDate.Trim();
 
 
-                            int strApt = 0;
+                            int iAPT = 0;
 
                             if (strTelefonNo.Substring(0, 2) == "00" && strTelefonNo.Substring(0, 4) != "0090") {
                                 if (System.Convert.ToInt32(strDuration) > 10) {
-                                    strApt = 0;
+                                    iAPT = 0;
                                     strUcret = (YDKontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                                 }
                             }
                             else {
                                 if (System.Convert.ToInt32(strDuration) > 10) {
-                                    strApt = 1;
+                                    iAPT = 1;
                                     strUcret = (YIKontorFiyat * (System.Convert.ToDouble(strDuration) / 60)).ToString().Replace(",", ".");
                                 }
                             }

@@ -202,8 +202,8 @@ namespace AlraLio
                 if (ServerModeAktif == "1")
                 {
                     AddLog("Server mode aktif", txtBilgiAkisi);
-                    Task taskk = new Task(() => ServerOnRead());
-                    taskk.Start();
+                    Task serverTask = new Task(() => ServerOnRead());
+                    serverTask.Start();
                     return;
                 }
                 if (AlcadIpTvAktif == "1")
@@ -215,8 +215,8 @@ namespace AlraLio
                         Task task = new Task(() => { ClientOnRead(client); });
                         task.Start();
                         txtBilgiAkisi.Text += DateTime.Now.ToString() + "--> Bağlantı sağlandı... IP: " + SantralServerIpAdres + " Port: " + SantralServerPort + " IPTV:  ALCAD " + Environment.NewLine;
-                        Task taskk = new Task(() => { SendCommand(client); });
-                        taskk.Start();
+                        Task taskSendCommand = new Task(() => { SendCommand(client); });
+                        taskSendCommand.Start();
                         AddLog("task2 başlatıldı!");
 
                     }
