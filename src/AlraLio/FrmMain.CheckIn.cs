@@ -23,8 +23,7 @@ namespace AlraLio
     {
         private void button3_Click(object sender, EventArgs e)
         {
-            var TestCommand = txtKomutTest.Text;
-            var cmd = TestCommand;
+            var cmd = txtKomutTest.Text;
             if (cmd != null && SP != null)
             {
                 if (cbAck.Checked)
@@ -394,8 +393,7 @@ namespace AlraLio
                             messageA.AppendChild(xmlAcIptv.CreateElement("pms_id")).InnerText = Kno;
                             messageA.AppendChild(xmlAcIptv.CreateElement("language")).InnerText = "EN";
 
-                            var  alcadIptvMessage = "";
-                            alcadIptvMessage = xmlAcIptv.OuterXml;
+                            var alcadIptvMessage = xmlAcIptv.OuterXml;
                             SendText(client, alcadIptvMessage);
 
                             AddLog(alcadIptvMessage);
